@@ -1,0 +1,142 @@
+using Kanga;
+using Core.Ads;
+using Core.Analytics;
+using Core.Events;
+using Core.Localisation;
+using Core.Time;
+using Core.Utils;
+using SkidzServerObjects;
+using UI;
+
+public class SkidzGameSettingsManager : GameSettingsManager
+{
+  public const string GAMES_SINCE_LAST_INTERSTITIAL = "games_since_last_interstitial";
+  /// <summary>
+  /// These timestamps are static and start at 0, so every cooldown counts as passed until an ad is
+  /// shown in this process.
+  /// </summary>
+  private static long m_timeSinceLastRewardAd = 0;
+	private static long m_timeSinceLastInterstitial = 0;
+	private static long m_timeSinceLastGameInterstitial = 0;
+
+	public static new SkidzGameSettingsManager Instance
+	{
+		get
+		{
+			return MonoSingleton<GameSettingsManager>.GetTypedInstance<SkidzGameSettingsManager>();
+		}
+	}
+
+	protected override void Initialize()
+	{
+		m_gameSettings = new SkidzGameSettings();
+
+    // Both interstitials and cross-promotion ads restart the global cooldown.
+    AdEvents.RewardAdShown += UpdateLastRewardAdTime;
+    AdEvents.InterstitialAdShown += IncreaseInterstitialsWatched;
+    AdEvents.CrossPromotionAdShown += IncreaseInterstitialsWatched;
+	}
+
+  public new SkidzGameSettings GetGameSettings()
+	{
+		return (SkidzGameSettings)base.GetGameSettings();
+	}
+
+	public static void SetInterstialTimeGame()
+	{
+		m_timeSinceLastGameInterstitial = Date.GetEpochTimeMills();
+	}
+
+
+	public static bool CanShowAnyInterstitial()
+	{		
+		SkidzGameSettings.AdsSettings adSettings = Instance.GetGameSettings().adsSettings;
+
+		long currentTimeMilliseconds = Date.GetEpochTimeMills();
+		// realtimeSinceStartup is in seconds; multiplying by 1000 makes this milliseconds despite
+		// the name. After 5 s it is 5000.
+		long upTimeSeconds = (long)(UnityEngine.Time.realtimeSinceStartup * 1000);
+		// Counted in PlayerPrefs rather than the save buckets, so the count survives restarts.
+		int gamesSinceLastInterstitial = UnityEngine.PlayerPrefs.GetInt(GAMES_SINCE_LAST_INTERSTITIAL, 0);				
+		int sessionsPlayed = SaveDataManager.GetInt("sessions_played", 0);
+
+		bool isOverRewardInterstitialCooldown = currentTimeMilliseconds - m_timeSinceLastRewardAd > adSettings.rewardAdsInterstitialCoolDown;
+		bool isOverInterstitialGlobalCooldown = currentTimeMilliseconds - m_timeSinceLastInterstitial > adSettings.interstitialGlobalCoolDown;
+		// Both delays are measured from app start, and the first-time delay applies only to the
+		// first session.
+		bool isOverStartDelay = (upTimeSeconds > adSettings.interstitialStartDelay) && (sessionsPlayed > 1 || upTimeSeconds > adSettings.firstTimeInterstitialStartDelay);
+		bool isOverMaxGames = gamesSinceLastInterstitial >= adSettings.minGamesBetweenInterstitials;
+		bool isOverMinTimeBetweenIntersitials = currentTimeMilliseconds - m_timeSinceLastGameInterstitial > adSettings.minTimeBetweenGameInterstitial;
+		Debugger.Log("isOverInterstitialGlobalCooldown " + isOverInterstitialGlobalCooldown + "isOverMaxGames " + isOverMaxGames + ", isOverStartDelay " + isOverStartDelay + ", isOverRewardInterstitialCooldown " + isOverRewardInterstitialCooldown);
+
+    bool canShow = isOverStartDelay 
+      && isOverMaxGames
+      && isOverMinTimeBetweenIntersitials
+      && isOverRewardInterstitialCooldown
+			&& isOverInterstitialGlobalCooldown;
+
+		if (canShow)
+		{
+      // Resets the games counter as soon as the check passes, even if no ad is actually shown
+      // afterwards.
+      UnityEngine.PlayerPrefs.SetInt(GAMES_SINCE_LAST_INTERSTITIAL, 0);
+		}
+    return canShow;
+	}
+
+	public static bool CanShowInterstitialAtLocation(string location)
+	{
+		// The shared frequency rules are checked before the location, so a passing check resets
+		// the game counter even for a disabled location.
+		if (CanShowAnyInterstitial())
+		{
+			SkidzGameSettings.AdsSettings adSettings = Instance.GetGameSettings().adsSettings;
+
+			// The first matching entry wins; later duplicates are ignored.
+			for (int i = 0; i < adSettings.interstitialLocations.Length; i++)
+			{
+				if (adSettings.interstitialLocations[i].location == location)
+				{
+					Debugger.Log("found location " + location + ", can show = " + adSettings.interstitialLocations[i].canShow);
+					return adSettings.interstitialLocations[i].canShow;
+				}
+			}
+		}
+		return false;
+	}
+
+	private void IncreaseInterstitialsWatched()
+	{
+		int interstialsWatchedSoFar = SaveDataManager.GetInt("ads_watched");
+		interstialsWatchedSoFar++;
+		SaveDataManager.SetInt("ads_watched", interstialsWatchedSoFar);
+		m_timeSinceLastInterstitial = Date.GetEpochTimeMills();
+	}
+
+	public static void UpdateLastRewardAdTime()
+	{
+		m_timeSinceLastRewardAd = Date.GetEpochTimeMills();
+	}
+
+	public void OnApplicationPause(bool paused)
+	{
+		if (paused)
+		{
+			// Local notifications are scheduled on pause and cancelled on resume, so they only
+			// fire while the game is backgrounded.
+			if (m_gameSettings.pushNotificationInfos != null)
+			{
+				for (int i = 0; i < m_gameSettings.pushNotificationInfos.Length; i++)
+				{
+					Core.LocalPushNotification.SendLocalPushNotification(m_gameSettings.pushNotificationInfos[i].timeInMilliSeconds,
+																	TextManager.Get(m_gameSettings.pushNotificationInfos[i].title),
+																	TextManager.Get(m_gameSettings.pushNotificationInfos[i].message));
+				}
+			}
+		}
+		else
+		{
+			Core.LocalPushNotification.CancelAllLocalNotifications();
+		}
+	}
+}
