@@ -1,8 +1,8 @@
 using Core.Analytics;
 using Core.Audio;
 using Core.Utils;
-using Evrario;
-using Evrario.Market;
+using Kanga;
+using Kanga.Market;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

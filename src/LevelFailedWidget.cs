@@ -3,7 +3,7 @@ using Core.Localisation;
 using Core.Utils;
 using Core.Analytics;
 using SkidzServerObjects;
-using Evrario.Market;
+using Kanga.Market;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,7 @@
 using Kanga;
 using Core.Ads;
 using Core.Analytics;
+using Core.Debugging;
 using Core.Events;
 using Core.Localisation;
 using Core.Time;

@@ -21,6 +21,7 @@ public class SkidzSaveManager : KangaSaveDataManager
     AddBucket(new BucketBootStrap());
     AddBucket(new BucketProgress());
     AddBucket(new BucketStats());
+    AddBucket(new BucketAds());
   }
 
   // FTUE

@@ -1,4 +1,4 @@
-using Evrario;
+using Kanga;
 namespace Core.Utils
 {
     public class BaseServer
