@@ -61,10 +61,10 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         {
             levelCount = m_cellConfig.LevelsPerRow * m_cellConfig.RowsPerBlock;
         }
-        int numBlocks = levelCount/m_cellConfig.LevelsPerRow;
+        int numBlocks = (levelCount + m_cellConfig.LevelsPerRow - 1)/m_cellConfig.LevelsPerRow;
         // One title per RowsPerBlock level rows, e.g. 40 levels, 5 per row, 4 rows per block: 8
         // level rows plus 2 titles = 10.
-        m_nRows = numBlocks + (numBlocks / m_cellConfig.RowsPerBlock); //number of titles
+        m_nRows = numBlocks + ((numBlocks + m_cellConfig.RowsPerBlock - 1) / m_cellConfig.RowsPerBlock); //number of titles
 
         GeneralEvents.SystemBackPressed += OnBackPressed;
 

@@ -5,17 +5,23 @@ namespace Core.Utils
 	public class AndroidNativeShare {
 
 		static System.Action<Hashtable> dj;
+		static AndroidJavaClass s_share;
 
 		static void CreateNativeClass()
 		{
+			if (s_share == null) s_share = new AndroidJavaClass("platform.share.NativeShare");
 		}
 
 		public static void PostUrl(string url, string message)
 		{
+			string delegateName = CommonInit();
+			s_share.CallStatic("postUrl", url, message, delegateName);
 		}
 
 		public static void PostImage(string url, byte [] encJpgImage)
 		{
+			string delegateName = CommonInit();
+			s_share.CallStatic("postImage", url, encJpgImage, delegateName);
 		}
 
 		static string CommonInit()
@@ -23,6 +29,8 @@ namespace Core.Utils
 			CreateNativeClass();
 			string delegateName = NativeDelegate.CreateNativeDelegate((args) =>
 			{
+				Debug.Log("[NativeShare] " + args["method"] + ": " + args["result"]);
+				if (dj != null) dj(args);
 			}).name;
 			return delegateName;
 		}
