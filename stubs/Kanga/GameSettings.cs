@@ -3,15 +3,13 @@ using System.Text.Json;
 using Core.Utils;
 using Kanga;
 using KangaObjects;
-using UnityEngine;
 
 namespace KangaObjects
 {
     public class GameSettings : ServerObjectDocument
     {
         public PushNotificationInfo[] pushNotificationInfos;
-        public string[] crossPromotionLocations;
-        public string[] specialOfferLocations;
+        public string[] crossPromotionLocations, specialOfferLocations;
 
         protected override void AddMappings()
         {
@@ -24,8 +22,7 @@ namespace KangaObjects
         public class PushNotificationInfo : ServerObjectBase
         {
             public long timeInMilliSeconds;
-            public string title;
-            public string message;
+            public string title, message;
 
             protected override void AddMappings()
             {
@@ -38,8 +35,7 @@ namespace KangaObjects
 
     public class InventoryItem : ServerObjectDocument
     {
-        public string clientID;
-        public string category;
+        public string clientID, category;
 
         protected override void AddMappings()
         {
@@ -52,7 +48,7 @@ namespace KangaObjects
 
 namespace Kanga
 {
-    /// <summary>Holds the game settings document (type "game"): the cached copy first, then the served one.</summary>
+    // Holds the game settings document (type "game"): the cached copy first, then the served one.
     public class GameSettingsManager : MonoSingleton<GameSettingsManager>
     {
         protected GameSettings m_gameSettings;
@@ -60,34 +56,17 @@ namespace Kanga
         protected override void Init()
         {
             Initialize();
-            Server server = FindObjectOfType<Server>();
-            if (server != null && server.m_gameSettingsJson.HasValue) Apply(server.m_gameSettingsJson.Value);
+            JsonElement? json = FindObjectOfType<Server>()?.m_gameSettingsJson;
+            if (json.HasValue) Apply(json.Value);
         }
 
-        protected virtual void Initialize()
-        {
-            m_gameSettings = new GameSettings();
-        }
-
+        protected virtual void Initialize() => m_gameSettings = new GameSettings();
         public GameSettings GetGameSettings() => m_gameSettings;
-
         internal void Apply(JsonElement json) => m_gameSettings.Fill(json);
-
-        internal static GameSettings Current()
-        {
-            GameSettingsManager manager = FindObjectOfType<GameSettingsManager>();
-            return manager != null ? manager.m_gameSettings : null;
-        }
+        internal static GameSettings Current() => FindObjectOfType<GameSettingsManager>()?.m_gameSettings;
     }
 }
 
-namespace Kanga.Utils
-{
-    public class KangaSaveDataManager : SaveDataManager
-    {
-    }
-}
+namespace Kanga.Utils { public class KangaSaveDataManager : SaveDataManager { } }
 
-namespace Kanga.Rewards
-{
-}
+namespace Kanga.Rewards { }

@@ -7,30 +7,20 @@ using UnityEngine;
 
 namespace Kanga.Market;
 
-public class Products
-{
-    public virtual string GetNoAdsProduct() => null;
-}
+public class Products { public virtual string GetNoAdsProduct() => null; }
 
-/// <summary>The store stand-in: nothing is ever bought, except what a test sets.</summary>
+// The store stand-in: nothing is ever bought.
 public class ProductManager : MonoSingleton<ProductManager>
 {
-    private Products m_products;
-    private bool m_purchasedNoAds;
-
     protected override void Init() { }
-
-    public void RegisterProducts(Products products) => m_products = products;
-
-    public bool HasPurchasedNoAds() => m_purchasedNoAds;
-
-    public void SetPurchasedNoAdsForTest(bool purchased) => m_purchasedNoAds = purchased;
+    public void RegisterProducts(Products products) { }
+    public bool HasPurchasedNoAds() => false;
 }
 
-/// <summary>Inventory items from the server (documents of type "inventory_item"), cached.</summary>
+// Inventory items from the server (documents of type "inventory_item"), cached.
 public class InventoryItemManager : MonoSingleton<InventoryItemManager>
 {
-    private List<InventoryItem> m_items = new List<InventoryItem>();
+    private List<InventoryItem> m_items = new();
 
     protected override void Init()
     {
@@ -47,24 +37,18 @@ public class SpecialOfferManager : MonoSingleton<SpecialOfferManager>
 {
     protected override void Init() { }
 
-    public void TryShowSpecialOfferAtLocation(string location)
-    {
-        string[] offers = GameSettingsManager.Current()?.specialOfferLocations;
-        bool has = offers != null && Array.IndexOf(offers, location) >= 0;
-        Debug.Log("[Kanga] special offer at " + location + (has ? ": shown" : ": none available"));
-    }
+    public void TryShowSpecialOfferAtLocation(string location) => Debug.Log("[Kanga] special offer at " + location +
+        (CrossPromotionManager.Listed(GameSettingsManager.Current()?.specialOfferLocations, location) ? ": shown" : ": none available"));
 }
 
-/// <summary>Cross-promotion shows where the served game settings list the location.</summary>
+// Cross-promotion shows where the served game settings list the location.
 public class CrossPromotionManager : MonoSingleton<CrossPromotionManager>
 {
     protected override void Init() { }
 
-    public bool CanShowCrossPromotionAtLocation(string location)
-    {
-        string[] locations = GameSettingsManager.Current()?.crossPromotionLocations;
-        return locations != null && Array.IndexOf(locations, location) >= 0;
-    }
+    public bool CanShowCrossPromotionAtLocation(string location) => Listed(GameSettingsManager.Current()?.crossPromotionLocations, location);
+
+    internal static bool Listed(string[] locations, string location) => locations != null && Array.IndexOf(locations, location) >= 0;
 }
 
 public static class CrossPromotionInterstitialPopup
@@ -81,15 +65,9 @@ public static class CrossPromotionInterstitialPopup
     }
 }
 
-public static class CrossPromotionBanner
-{
-    public static void ConfigureCrossPromotionBannerAds(string location) { }
-}
+public static class CrossPromotionBanner { public static void ConfigureCrossPromotionBannerAds(string location) { } }
 
 public class CrossPromotionAmbient : MonoBehaviour
 {
-    public void Init(string location, string analyticsLocation)
-    {
-        Debug.Log("[Kanga] cross promotion at " + location + " (" + analyticsLocation + ")");
-    }
+    public void Init(string location, string analyticsLocation) => Debug.Log("[Kanga] cross promotion at " + location + " (" + analyticsLocation + ")");
 }

@@ -3,11 +3,9 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Text;
 using System.Text.Json;
 using System.Threading;
 using Core.Utils;
@@ -18,32 +16,26 @@ namespace Kanga;
 
 public class AuthDetails
 {
-    public string authPlayerId;
+    public string authPlayerId, authGameId, authGameEditionId;
     public int authInstallId;
-    public string authGameId;
-    public string authGameEditionId;
 
     public void initAuthInstallId(int installId) => authInstallId = installId;
 }
 
-public class RequestData
-{
-    public Dictionary<string, object> args = new Dictionary<string, object>();
-}
+public class RequestData { public Dictionary<string, object> args = new(); }
 
 public class Request
 {
-    public string method = "GET";
-    public string endpoint;
+    public string method = "GET", endpoint;
     public CacheSearchCriteria hitCacheSearch;
     public CacheSearchCriteria[] helperCacheSearch;
     public bool cacheToDisk;
-    public RequestData requestData = new RequestData();
-    internal string id, group, key, query, sentTo;
+    public RequestData requestData = new();
+    internal string id, group, path, key, sentTo;
     internal Action<Hashtable> onError;
     internal Action<ResponseObjectHandler> onSuccess, onCache;
     internal int cacheTimeOut, redirects;
-    internal bool cacheChecked, cancelled;
+    internal bool sent, cancelled;
 }
 
 public static class KangaRequests
@@ -52,12 +44,9 @@ public static class KangaRequests
     {
         public string requestGroupId;
         public int cacheTimeOut; // seconds a cached answer stands for the network; 0: always ask
-        public Dictionary<string, object> args = new Dictionary<string, object>();
+        public Dictionary<string, object> args = new();
 
-        public virtual void UpdateArgs(Dictionary<string, object> requestArgs)
-        {
-            foreach (var a in args) requestArgs[a.Key] = a.Value;
-        }
+        public virtual void UpdateArgs(Dictionary<string, object> requestArgs) { foreach (var a in args) requestArgs[a.Key] = a.Value; }
     }
 }
 
@@ -69,18 +58,16 @@ public class CacheSearchCriteria
 
 public class ResponseObjectHandler
 {
-    internal readonly List<ServerObjectDocument> m_hits = new(), m_helpers = new(), m_all = new();
+    internal readonly List<ServerObjectDocument> m_hits = new(), m_helpers = new();
     internal JsonElement m_root;
 
     public int GetNumHits() => m_hits.Count;
     public T GetHit<T>(string id) where T : ServerObjectDocument => m_hits.Find(h => h is T && h.objectID == id) as T;
     public T GetHelperObject<T>() where T : ServerObjectDocument => m_helpers.Find(h => h is T) as T;
-    internal T Find<T>() where T : ServerObjectDocument => m_all.Find(h => h is T) as T;
+    internal T Find<T>() where T : ServerObjectDocument => m_hits.Find(h => h is T) as T;
 }
 
-public class Player : ServerObjectDocument
-{
-}
+public class Player : ServerObjectDocument { }
 
 public static class KangaEvents
 {
@@ -91,50 +78,33 @@ public static class KangaEvents
 
 public class RequestBaseBehaviour : BaseBehaviour
 {
-    private readonly List<BaseServer> m_servers = new List<BaseServer>();
+    private readonly List<BaseServer> m_servers = new();
 
     public void RegisterServer(BaseServer server) => m_servers.Add(server);
 
-    protected override void OnDestroy()
-    {
-        base.OnDestroy();
-        foreach (BaseServer s in m_servers) s.CancelRequests();
-    }
+    protected override void OnDestroy() { base.OnDestroy(); m_servers.ForEach(s => s.CancelRequests()); }
 }
 
-// Requests go to SKIDZ_SERVER_URL if set, else m_baseURI; answers are delivered in Update; a
-// cached answer goes to onCache before the request is sent.
+// Requests go to SKIDZ_SERVER_URL if set, else m_baseURI; answers come in Update.
 public abstract class Server : MonoSingleton<Server>
 {
-    public class CacheEntry { public long time { get; set; } public string body { get; set; } }
+    public record CacheEntry(long time, string body);
 
-    private static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+    private static readonly HttpClient s_http = new() { Timeout = TimeSpan.FromSeconds(10) };
+    private static readonly JsonSerializerOptions s_fields = new() { IncludeFields = true };
 
     protected string m_baseURI;
-    public AuthDetails AuthDetails = new AuthDetails();
+    public AuthDetails AuthDetails = new();
     internal JsonElement? m_gameSettingsJson;
 
-    private readonly List<Request> m_queue = new List<Request>();
-    private readonly ConcurrentQueue<Action> m_answers = new ConcurrentQueue<Action>();
+    private readonly List<Request> m_queue = new(); // waiting and in flight
+    private readonly ConcurrentQueue<Action> m_answers = new();
     private Dictionary<string, CacheEntry> m_cache;
-    private readonly List<Request> m_inFlight = new List<Request>();
-    private bool m_started, m_paused, m_pumping, m_updateShown;
+    private bool m_started, m_paused, m_updateShown;
     private bool? m_newVersion;
     private int m_nextId;
 
-    public bool IsNewVersion
-    {
-        get
-        {
-            if (m_newVersion == null)
-            {
-                m_newVersion = PlayerPrefs.GetString("kanga_app_version") != Application.version;
-                PlayerPrefs.SetString("kanga_app_version", Application.version);
-                PlayerPrefs.Save();
-            }
-            return m_newVersion.Value;
-        }
-    }
+    public bool IsNewVersion => m_newVersion ??= PlayerPrefs.GetString("kanga_app_version") != Application.version;
 
     public virtual void RegisterServerObjects()
     {
@@ -145,22 +115,12 @@ public abstract class Server : MonoSingleton<Server>
 
     public bool LoadFromPlayerPreferences()
     {
-        if (!PlayerPrefs.HasKey("kanga_install_id")) return false;
-        AuthDetails.initAuthInstallId(PlayerPrefs.GetInt("kanga_install_id"));
-        AuthDetails.authPlayerId = PlayerPrefs.GetString("kanga_player_id");
-        AuthDetails.authGameId = PlayerPrefs.GetString("kanga_game_id");
-        AuthDetails.authGameEditionId = PlayerPrefs.GetString("kanga_edition_id");
+        if (!PlayerPrefs.HasKey("kanga_auth")) return false;
+        AuthDetails = JsonSerializer.Deserialize<AuthDetails>(PlayerPrefs.GetString("kanga_auth"), s_fields);
         return true;
     }
 
-    private void SaveAuth()
-    {
-        PlayerPrefs.SetInt("kanga_install_id", AuthDetails.authInstallId);
-        PlayerPrefs.SetString("kanga_player_id", AuthDetails.authPlayerId ?? "");
-        PlayerPrefs.SetString("kanga_game_id", AuthDetails.authGameId ?? "");
-        PlayerPrefs.SetString("kanga_edition_id", AuthDetails.authGameEditionId ?? "");
-        PlayerPrefs.Save();
-    }
+    private void SaveAuth() => PlayerPrefs.SetString("kanga_auth", JsonSerializer.Serialize(AuthDetails, s_fields));
 
     public void OnApplicationLoad()
     {
@@ -172,24 +132,19 @@ public abstract class Server : MonoSingleton<Server>
 
     private void HandlePlayer(ResponseObjectHandler h)
     {
-        Player player = h.Find<Player>();
-        if (player == null) return;
+        if (h.Find<Player>() is not Player player) return;
         AuthDetails.authPlayerId = player.objectID;
         SaveAuth();
-        if (h.m_root.TryGetProperty("new_player", out JsonElement n) && n.ValueKind == JsonValueKind.True)
-        {
-            Debug.Log("[Kanga] new player " + player.objectID);
-            KangaEvents.SendNewPlayerEvent(player);
-        }
+        if (!h.m_root.TryGetProperty("new_player", out JsonElement n) || !n.GetBoolean()) return;
+        Debug.Log("[Kanga] new player " + player.objectID);
+        KangaEvents.SendNewPlayerEvent(player);
     }
 
     private void HandleGameSettings(ResponseObjectHandler h)
     {
-        GameSettings s = h.Find<GameSettings>();
-        if (s == null) return;
+        if (h.Find<GameSettings>() is not GameSettings s) return;
         m_gameSettingsJson = s.m_json;
-        GameSettingsManager manager = FindObjectOfType<GameSettingsManager>();
-        if (manager != null) manager.Apply(s.m_json);
+        FindObjectOfType<GameSettingsManager>()?.Apply(s.m_json);
     }
 
     public string QueueRequest(Request request, string groupId, Action<Hashtable> onError,
@@ -201,11 +156,10 @@ public abstract class Server : MonoSingleton<Server>
         request.onSuccess = onSuccess;
         request.onCache = onCache;
         request.cacheTimeOut = cacheTimeOut;
-        var args = request.requestData.args.OrderBy(a => a.Key)
-            .Select(a => Uri.EscapeDataString(a.Key) + "=" + Uri.EscapeDataString(Convert.ToString(a.Value, CultureInfo.InvariantCulture)));
-        request.query = args.Any() ? "?" + string.Join("&", args) : "";
-        request.key = request.method + " " + request.endpoint + request.query;
-        m_queue.Add(request);
+        var args = request.requestData.args.Select(a => a.Key + "=" + Uri.EscapeDataString(FormattableString.Invariant($"{a.Value}")));
+        request.path = request.endpoint + (args.Any() ? "?" + string.Join("&", args) : "");
+        request.key = request.method + " " + request.path;
+        if (!m_started || !CheckCache(request)) m_queue.Add(request);
         Pump();
         return request.id;
     }
@@ -216,34 +170,32 @@ public abstract class Server : MonoSingleton<Server>
 
     private void Cancel(Predicate<Request> match)
     {
-        m_queue.RemoveAll(match);
-        m_inFlight.FindAll(match).ForEach(r => r.cancelled = true);
+        m_queue.FindAll(match).ForEach(r => r.cancelled = true);
+        m_queue.RemoveAll(r => r.cancelled && !r.sent);
     }
 
     public void StartQueue()
     {
         m_started = true;
-        _ = IsNewVersion;
+        if (IsNewVersion) PlayerPrefs.SetString("kanga_app_version", Application.version);
+        m_cache = new();
+        if (File.Exists(CachePath())) Try("cache not read", () => m_cache = JsonSerializer.Deserialize<Dictionary<string, CacheEntry>>(File.ReadAllText(CachePath())));
+        m_queue.ToList().ForEach(r => { if (CheckCache(r)) m_queue.Remove(r); });
         Pump();
     }
 
     public void PauseQueue() => m_paused = true;
 
-    public void UnPauseQueue()
-    {
-        m_paused = false;
-        Pump();
-    }
+    public void UnPauseQueue() { m_paused = false; Pump(); }
 
     // Sends what is queued now (for up to 2 s) and writes the cache.
     public void FlushQueue()
     {
         DateTime end = DateTime.UtcNow.AddSeconds(2);
-        while (m_started && (m_inFlight.Count > 0 || (!m_paused && m_queue.Count > 0)) && DateTime.UtcNow < end)
+        while (m_started && m_queue.Exists(r => r.sent || !m_paused) && DateTime.UtcNow < end)
         {
             Thread.Sleep(5);
-            Deliver();
-            Pump();
+            Update();
         }
         WriteOutCache();
     }
@@ -251,121 +203,75 @@ public abstract class Server : MonoSingleton<Server>
     public void WriteOutCache()
     {
         if (m_cache == null) return;
-        try
+        Try("cache not written", () =>
         {
             Directory.CreateDirectory(Application.persistentDataPath);
             File.WriteAllText(CachePath(), JsonSerializer.Serialize(m_cache));
-        }
-        catch (Exception e)
-        {
-            Debug.LogWarning("[Kanga] cache not written: " + e.Message);
-        }
+        });
     }
 
     protected virtual void ProcessLiveRedirect() { }
 
     protected virtual void ProcessUpdateAvailable() => Debug.Log("[Kanga] update available");
 
-    protected override void Update() => Deliver();
-
-    private void Deliver() { while (m_answers.TryDequeue(out Action a)) a(); }
+    protected override void Update() { while (m_answers.TryDequeue(out Action a)) a(); }
 
     private static string CachePath() => Path.Combine(Application.persistentDataPath, "kanga_cache.json");
 
     private static long Now() => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-    private static void Call(Action a)
+    private static void Try(string what, Action a) { try { a(); } catch (Exception e) { Debug.LogWarning("[Kanga] " + what + ": " + e.Message); } }
+
+    // Gives a cached answer to onCache; true when it is younger than cacheTimeOut and stands for the network.
+    private bool CheckCache(Request r)
     {
-        try { a(); } catch (Exception e) { Debug.LogError("[Kanga] " + e); }
+        if (r.onCache == null || !m_cache.TryGetValue(r.key, out CacheEntry c)) return false;
+        ResponseObjectHandler h = Parse(r, c.body);
+        Debug.Log("[Kanga] cache " + r.key + Describe(h));
+        r.onCache(h);
+        return r.cacheTimeOut > 0 && Now() - c.time < r.cacheTimeOut;
     }
 
     private void Pump()
     {
-        if (!m_started || m_pumping) return;
-        m_pumping = true;
-        try
+        if (!m_started || m_paused) return;
+        foreach (Request r in m_queue.Where(r => !r.sent))
         {
-            if (m_cache == null)
-            {
-                m_cache = new Dictionary<string, CacheEntry>();
-                try
-                {
-                    if (File.Exists(CachePath())) m_cache = JsonSerializer.Deserialize<Dictionary<string, CacheEntry>>(File.ReadAllText(CachePath()));
-                }
-                catch (Exception e)
-                {
-                    Debug.LogWarning("[Kanga] cache not read: " + e.Message);
-                }
-            }
-            Request r;
-            while ((r = m_queue.Find(q => !q.cacheChecked)) != null)
-            {
-                r.cacheChecked = true;
-                if (r.onCache == null || !m_cache.TryGetValue(r.key, out CacheEntry c)) continue;
-                Call(() =>
-                {
-                    ResponseObjectHandler h = Parse(r, c.body);
-                    Debug.Log("[Kanga] cache " + r.key + Describe(h));
-                    r.onCache(h);
-                });
-                if (r.cacheTimeOut > 0 && Now() - c.time < r.cacheTimeOut) m_queue.Remove(r);
-            }
-            while (!m_paused && m_queue.Count > 0)
-            {
-                Request send = m_queue[0];
-                m_queue.RemoveAt(0);
-                m_inFlight.Add(send);
-                send.sentTo = m_baseURI;
-                string env = Environment.GetEnvironmentVariable("SKIDZ_SERVER_URL");
-                string url = (string.IsNullOrEmpty(env) ? m_baseURI : env)?.TrimEnd('/') + send.endpoint + (send.method == "GET" ? send.query : "");
-                if (Application.internetReachability == NetworkReachability.NotReachable)
-                    m_answers.Enqueue(() => Finish(send, null, "no connection"));
-                else
-                    Send(send, url);
-            }
-        }
-        finally
-        {
-            m_pumping = false;
+            r.sent = true;
+            r.sentTo = m_baseURI;
+            if (Application.internetReachability != NetworkReachability.NotReachable) Send(r);
+            else m_answers.Enqueue(() => Finish(r, null, "no connection"));
         }
     }
 
-    private async void Send(Request r, string url)
+    private async void Send(Request r)
     {
         string body = null, error = null;
         try
         {
-            var msg = new HttpRequestMessage(new HttpMethod(r.method), url);
+            string url = Environment.GetEnvironmentVariable("SKIDZ_SERVER_URL") is { Length: > 0 } env ? env : m_baseURI;
+            var msg = new HttpRequestMessage(new HttpMethod(r.method), url?.TrimEnd('/') + r.path);
             msg.Headers.Add("X-Kanga-Base", r.sentTo ?? "");
             msg.Headers.Add("X-Kanga-Install", AuthDetails.authInstallId.ToString());
             msg.Headers.Add("X-Kanga-Player", AuthDetails.authPlayerId ?? "");
-            if (r.method != "GET")
-                msg.Content = new StringContent(JsonSerializer.Serialize(r.requestData.args), Encoding.UTF8, "application/json");
-            HttpResponseMessage res = await s_http.SendAsync(msg).ConfigureAwait(false);
-            body = await res.Content.ReadAsStringAsync().ConfigureAwait(false);
+            HttpResponseMessage res = await s_http.SendAsync(msg);
+            body = await res.Content.ReadAsStringAsync();
             if (!res.IsSuccessStatusCode) error = "HTTP " + (int)res.StatusCode;
         }
-        catch (Exception e)
-        {
-            error = e.GetBaseException().Message;
-        }
+        catch (Exception e) { error = e.GetBaseException().Message; }
         m_answers.Enqueue(() => Finish(r, body, error));
     }
 
     private void Finish(Request r, string body, string error)
     {
-        m_inFlight.Remove(r);
         ResponseObjectHandler h = null;
-        if (error == null)
-        {
-            try { h = Parse(r, body); }
-            catch (Exception e) { error = "bad answer: " + e.Message; }
-        }
+        try { if (error == null) h = Parse(r, body); }
+        catch (Exception e) { error = "bad answer: " + e.Message; }
         string status = h != null && h.m_root.TryGetProperty("status", out JsonElement s) ? s.GetString() : "ok";
+        string from = r.sentTo;
         if (status == "redirect" && !r.cancelled && r.redirects++ < 3)
         {
-            string from = r.sentTo;
-            m_queue.Insert(0, r);
+            r.sent = false;
             if (from == m_baseURI)
             {
                 // The first redirect for this address: the queue waits for the game to move.
@@ -376,41 +282,29 @@ public abstract class Server : MonoSingleton<Server>
             Pump();
             return;
         }
-        if (status == "update_available" && !m_updateShown)
-        {
-            m_updateShown = true;
-            ProcessUpdateAvailable();
-        }
+        m_queue.Remove(r);
+        if (status == "update_available" && !m_updateShown) { m_updateShown = true; ProcessUpdateAvailable(); }
+        if (r.cancelled) return;
         if (error == null && status != "ok") error = status;
-        if (!r.cancelled && error != null)
-        {
-            Debug.Log("[Kanga] " + r.key + " failed: " + error);
-            Call(() => r.onError?.Invoke(new Hashtable { { "error", error } }));
-        }
-        else if (!r.cancelled)
-        {
-            if (r.cacheToDisk) m_cache[r.key] = new CacheEntry { time = Now(), body = body };
-            Debug.Log("[Kanga] " + r.key + Describe(h));
-            Call(() => r.onSuccess?.Invoke(h));
-        }
-        Pump();
+        if (error == null && r.cacheToDisk) m_cache[r.key] = new CacheEntry(Now(), body);
+        Debug.Log("[Kanga] " + r.key + (error == null ? Describe(h) : " failed: " + error));
+        if (error == null) r.onSuccess?.Invoke(h);
+        else r.onError?.Invoke(new Hashtable { { "error", error } });
     }
 
     private static string Describe(ResponseObjectHandler h) => ": " + h.GetNumHits() + " hits " + string.Join(",", h.m_hits.Select(x => x.objectID));
 
     private static ResponseObjectHandler Parse(Request r, string body)
     {
-        var h = new ResponseObjectHandler();
-        h.m_root = JsonDocument.Parse(body).RootElement;
+        var h = new ResponseObjectHandler { m_root = JsonDocument.Parse(body).RootElement };
         if (!h.m_root.TryGetProperty("documents", out JsonElement docs)) return h;
         foreach (JsonElement d in docs.EnumerateArray())
         {
             ServerObjectDocument o = ServerObjectFactory.Create(d.TryGetProperty("type", out JsonElement t) ? t.GetString() : null);
             if (o == null) continue;
             o.Map(d);
-            h.m_all.Add(o);
             if (r.hitCacheSearch?.type == null || r.hitCacheSearch.type.IsInstanceOfType(o)) h.m_hits.Add(o);
-            else if (r.helperCacheSearch != null && Array.Exists(r.helperCacheSearch, c => c.type != null && c.type.IsInstanceOfType(o))) h.m_helpers.Add(o);
+            else if (r.helperCacheSearch != null && Array.Exists(r.helperCacheSearch, c => c.type?.IsInstanceOfType(o) == true)) h.m_helpers.Add(o);
         }
         return h;
     }

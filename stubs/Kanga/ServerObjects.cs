@@ -1,7 +1,6 @@
 // Stand-in for the maker's backend SDK: server documents filled from JSON through AddMapping.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text.Json;
@@ -13,74 +12,40 @@ public class ServerObjectBase
 {
     private Dictionary<string, (FieldInfo field, bool required)> m_mappings;
 
-    protected virtual void AddMappings()
-    {
-    }
+    protected virtual void AddMappings() { }
 
-    protected void AddMapping<T>(string key, Expression<Func<T>> field, bool required)
-    {
+    protected void AddMapping<T>(string key, Expression<Func<T>> field, bool required) =>
         m_mappings[key] = ((FieldInfo)((MemberExpression)field.Body).Member, required);
-    }
 
     internal void Fill(JsonElement json)
     {
-        if (m_mappings == null)
+        if (m_mappings == null) { m_mappings = new(); AddMappings(); }
+        foreach (var (key, (field, required)) in m_mappings)
         {
-            m_mappings = new Dictionary<string, (FieldInfo, bool)>();
-            AddMappings();
-        }
-        foreach (var m in m_mappings)
-        {
-            if (json.TryGetProperty(m.Key, out JsonElement value))
-            {
-                m.Value.field.SetValue(this, Read(value, m.Value.field.FieldType));
-            }
-            else if (m.Value.required)
-            {
-                Debug.LogWarning("[Kanga] " + GetType().Name + " misses " + m.Key);
-            }
+            if (json.TryGetProperty(key, out JsonElement v)) field.SetValue(this, Read(v, field.FieldType));
+            else if (required) Debug.LogWarning("[Kanga] " + GetType().Name + " misses " + key);
         }
     }
 
+    // Nested server objects and arrays are filled here, plain values by the JSON reader.
     private static object Read(JsonElement v, Type t)
     {
-        if (v.ValueKind == JsonValueKind.Null)
-        {
-            return t.IsValueType ? Activator.CreateInstance(t) : null;
-        }
-        if (t == typeof(string))
-        {
-            return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
-        }
-        if (t == typeof(bool))
-        {
-            return v.GetBoolean();
-        }
+        if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
         if (t.IsArray)
         {
-            Type e = t.GetElementType();
-            Array a = Array.CreateInstance(e, v.GetArrayLength());
+            Array a = Array.CreateInstance(t.GetElementType(), v.GetArrayLength());
             int i = 0;
-            foreach (JsonElement x in v.EnumerateArray())
-            {
-                a.SetValue(Read(x, e), i++);
-            }
+            foreach (JsonElement x in v.EnumerateArray()) a.SetValue(Read(x, t.GetElementType()), i++);
             return a;
         }
-        if (typeof(ServerObjectBase).IsAssignableFrom(t))
-        {
-            ServerObjectBase o = (ServerObjectBase)Activator.CreateInstance(t);
-            o.Fill(v);
-            return o;
-        }
-        object n = v.TryGetInt64(out long l) ? l : v.GetDouble();
-        return Convert.ChangeType(n, t, CultureInfo.InvariantCulture);
+        if (!typeof(ServerObjectBase).IsAssignableFrom(t)) return v.Deserialize(t);
+        var o = (ServerObjectBase)Activator.CreateInstance(t);
+        o.Fill(v);
+        return o;
     }
 }
 
-/// <summary>
-/// A top-level server document. Sorting keeps the order in which the server sent them.
-/// </summary>
+// A top-level server document; sorting keeps the order in which the server sent them.
 public class ServerObjectDocument : ServerObjectBase, IComparable
 {
     private static long s_nextOrder;
@@ -97,23 +62,15 @@ public class ServerObjectDocument : ServerObjectBase, IComparable
         Fill(json);
     }
 
-    public int CompareTo(object other)
-    {
-        return m_order.CompareTo(((ServerObjectDocument)other).m_order);
-    }
+    public int CompareTo(object other) => m_order.CompareTo(((ServerObjectDocument)other).m_order);
 }
 
 public static class ServerObjectFactory
 {
-    private static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+    private static readonly Dictionary<string, Type> s_types = new();
 
-    public static void RegisterType<T>(string typeName) where T : ServerObjectDocument, new()
-    {
-        s_types[typeName] = typeof(T);
-    }
+    public static void RegisterType<T>(string typeName) where T : ServerObjectDocument, new() => s_types[typeName] = typeof(T);
 
-    internal static ServerObjectDocument Create(string typeName)
-    {
-        return typeName != null && s_types.TryGetValue(typeName, out Type t) ? (ServerObjectDocument)Activator.CreateInstance(t) : null;
-    }
+    internal static ServerObjectDocument Create(string typeName) =>
+        typeName != null && s_types.TryGetValue(typeName, out Type t) ? (ServerObjectDocument)Activator.CreateInstance(t) : null;
 }

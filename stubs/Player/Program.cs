@@ -10,7 +10,7 @@ public static class Program
         Engine.LoadScene("Scene");
         Engine.Run(0.2);
         string line;
-        while (!Engine.Quitting && (line = Console.ReadLine()) != null)
+        while ((line = Console.ReadLine()) != null)
         {
             var a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (a.Length == 0) continue;

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: value types, time, input, screen, application, player prefs, attributes.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text.Json;
 using static System.MathF;
@@ -10,57 +11,35 @@ public struct Vector2
     public float x, y;
     public Vector2(float x, float y) { this.x = x; this.y = y; }
     public static Vector2 zero => default;
-    public float magnitude => Sqrt(x * x + y * y);
-    public Vector2 normalized => ((Vector3)this).normalized;
-    public void Normalize() => this = normalized;
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
-    public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-    public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
     public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
-    public static Vector2 operator *(float d, Vector2 a) => a * d;
-    public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
-    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
-    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-    public override bool Equals(object o) => o is Vector2 v && v == this;
+    public override bool Equals(object o) => o is Vector2 v && (Vector3)v == this;
     public override int GetHashCode() => ((Vector3)this).GetHashCode();
     public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
     public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
-    public override string ToString() => $"({x:F2}, {y:F2})";
 }
 public struct Vector3
 {
     public float x, y, z;
     public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
     public static Vector3 zero => default;
-    public static Vector3 one => new(1, 1, 1);
-    public static Vector3 up => new(0, 1);
-    public static Vector3 right => new(1, 0);
-    public float magnitude => Sqrt(sqrMagnitude);
     public float sqrMagnitude => x * x + y * y + z * z;
-    public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
-    public void Normalize() => this = normalized;
+    public void Normalize() { float m = Sqrt(sqrMagnitude); this = m > 1e-5f ? this * (1 / m) : zero; }
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
-    public static Vector3 operator -(Vector3 a) => a * -1;
     public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
-    public static Vector3 operator *(float d, Vector3 a) => a * d;
-    public static Vector3 operator /(Vector3 a, float d) => a * (1 / d);
     public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
     public override bool Equals(object o) => o is Vector3 v && v == this;
     public override int GetHashCode() => HashCode.Combine(x, y, z);
-    public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
     public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 }
 public struct Quaternion // rotation about z only: the game is 2D
 {
     float m_z;
-    public static Quaternion identity => default;
     public static Quaternion Euler(float x, float y, float z) => new() { m_z = z };
-    public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
     public static Quaternion Inverse(Quaternion q) => Euler(0, 0, -q.m_z);
     public static Quaternion operator *(Quaternion a, Quaternion b) => Euler(0, 0, a.m_z + b.m_z);
-    public static Vector3 operator *(Quaternion q, Vector3 v) { float r = q.m_z * Mathf.Deg2Rad; return new(v.x * Cos(r) - v.y * Sin(r), v.x * Sin(r) + v.y * Cos(r), v.z); }
+    public static Vector3 operator *(Quaternion q, Vector3 v) { float r = q.m_z * PI / 180; return new(v.x * Cos(r) - v.y * Sin(r), v.x * Sin(r) + v.y * Cos(r), v.z); }
     public Vector3 eulerAngles => new(0, 0, (m_z % 360 + 360) % 360);
 }
 public struct Color
@@ -68,18 +47,10 @@ public struct Color
     public float r, g, b, a;
     public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
     public static Color white => new(1, 1, 1);
-    public static Color black => new(0, 0, 0);
-    public static Color clear => new(0, 0, 0, 0);
-    public static Color red => new(1, 0, 0);
 }
-public struct Rect
-{
-    public float x, y, width, height;
-    public Rect(float x, float y, float w, float h) { this.x = x; this.y = y; width = w; height = h; }
-}
+public struct Rect { public float width, height; }
 public static class Mathf
 {
-    public const float Deg2Rad = MathF.PI / 180;
     public static float Min(float a, float b) => MathF.Min(a, b);
     public static float Max(float a, float b) => MathF.Max(a, b);
     public static int Min(int a, int b) => Math.Min(a, b);
@@ -87,21 +58,18 @@ public static class Mathf
     public static int CeilToInt(float f) => (int)Ceiling(f);
     public static float Clamp(float v, float a, float b) => v < a ? a : v > b ? b : v;
     public static int Clamp(int v, int a, int b) => v < a ? a : v > b ? b : v;
-    public static float Clamp01(float v) => Clamp(v, 0, 1);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
+    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);
+    public static float InverseLerp(float a, float b, float v) => a != b ? Clamp((v - a) / (b - a), 0, 1) : 0;
 }
 public static class Random
 {
-    static System.Random s_r = new();
-    public static void InitState(int seed) => s_r = new(seed);
+    static readonly System.Random s_r = new();
     public static float value => (float)s_r.NextDouble();
-    public static float Range(float a, float b) => a + (b - a) * value;
     public static int Range(int a, int b) => b <= a ? a : s_r.Next(a, b);
 }
 public static class Time
 {
-    public static float time, deltaTime, unscaledDeltaTime, timeScale = 1;
+    public static float time, deltaTime, timeScale = 1;
     public static int frameCount;
     static readonly System.Diagnostics.Stopwatch s_clock = System.Diagnostics.Stopwatch.StartNew();
     public static float realtimeSinceStartup => (float)s_clock.Elapsed.TotalSeconds;
@@ -112,33 +80,27 @@ public static class Debug
     public static void LogWarning(object m) => Log("Warning: " + m);
     public static void LogError(object m) => Log("Error: " + m);
     public static void LogException(Exception e) => Log("Exception: " + e);
-    public static void Assert(bool c, object m = null) { if (!c) LogError("Assertion failed " + m); }
 }
-public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
-public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+public enum RuntimePlatform { IPhonePlayer, Android }
+public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 public static class Application
 {
     public static RuntimePlatform platform => RuntimePlatform.Android;
     public static string version => "1.0";
     public static int targetFrameRate = 60;
-    internal static bool s_quit;
     static string Env(string k) => Environment.GetEnvironmentVariable(k);
     public static NetworkReachability internetReachability => Env("SKIDZ_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
     public static string persistentDataPath => Directory.CreateDirectory(Path.GetFullPath(Env("SKIDZ_DATA_DIR") ?? "data")).FullName;
-    public static void Quit() { Debug.Log("Application.Quit"); s_quit = true; }
 }
 public static class Screen
 {
-    public static float dpi => float.TryParse(Environment.GetEnvironmentVariable("SKIDZ_DPI"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : 326;
-    public static int width => 1080;
-    public static int height => 1920;
+    public static float dpi => float.TryParse(Environment.GetEnvironmentVariable("SKIDZ_DPI"), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 326;
 }
-public enum KeyCode { None, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, D = 100, UpArrow = 273, DownArrow, RightArrow, LeftArrow }
+public enum KeyCode { Escape = 27 }
 public static class Input
 {
     internal static HashSet<KeyCode> s_down = new();
     public static bool GetKeyDown(KeyCode k) => s_down.Contains(k);
-    public static bool GetKey(KeyCode k) => s_down.Contains(k);
 }
 public static class PlayerPrefs
 {
@@ -150,21 +112,12 @@ public static class PlayerPrefs
     static bool Get(string k, JsonValueKind t, out JsonElement e) => D.TryGetValue(k, out e) && e.ValueKind == t;
     public static void Save() => File.WriteAllText(F, JsonSerializer.Serialize(D));
     public static bool HasKey(string k) => D.ContainsKey(k);
-    public static void DeleteKey(string k) { D.Remove(k); Save(); }
-    public static void DeleteAll() { D.Clear(); Save(); }
     public static void SetInt(string k, int v) => Set(k, v);
-    public static void SetFloat(string k, float v) => Set(k, v);
     public static void SetString(string k, string v) => Set(k, v);
     public static int GetInt(string k, int d = 0) => Get(k, JsonValueKind.Number, out var e) ? (int)e.GetDouble() : d;
-    public static float GetFloat(string k, float d = 0) => Get(k, JsonValueKind.Number, out var e) ? (float)e.GetDouble() : d;
     public static string GetString(string k, string d = "") => Get(k, JsonValueKind.String, out var e) ? e.GetString() : d;
 }
 public class SerializeField : Attribute { }
-public class HeaderAttribute : Attribute { public HeaderAttribute(string h) { } }
-public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-public class SpaceAttribute : Attribute { public SpaceAttribute(float h = 8) { } }
-public class RangeAttribute : Attribute { public RangeAttribute(float a, float b) { } }
-public class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
+public class CreateAssetMenuAttribute : Attribute { public string menuName; }
 public class ExecuteInEditMode : Attribute { }
 public class SelectionBaseAttribute : Attribute { }
-public class RequireComponent : Attribute { public RequireComponent(Type t) { } }

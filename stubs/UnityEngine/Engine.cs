@@ -13,10 +13,10 @@ public static class Engine
     internal static List<GameObject> s_roots = new();
     internal static List<Coroutine> s_cos = new();
     internal static List<Inv> s_invokes = new();
-    internal static List<(Object o, float t)> s_destroy = new();
+    internal static List<Object> s_destroy = new();
     internal static List<Action> s_next = new();
     static float s_last = -1;
-    const BindingFlags F = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+    internal const BindingFlags F = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     static readonly Dictionary<(Type, string, int), MethodInfo> s_msg = new();
     static readonly Dictionary<Type, FieldInfo[]> s_ser = new();
     static readonly object Skip = new();
@@ -36,13 +36,7 @@ public static class Engine
             s_msg[(o.GetType(), n, a.Length)] = mi = ms.FirstOrDefault(m => m.GetParameters().Length == a.Length) ?? ms.FirstOrDefault(m => m.GetParameters().Length == 0);
         }
         if (mi == null) return false;
-        var ps = mi.GetParameters();
-        Try(() =>
-        {
-            for (int i = 0; i < ps.Length; i++)
-                if (a[i] is IConvertible && !ps[i].ParameterType.IsInstanceOfType(a[i])) a[i] = Convert.ChangeType(a[i], ps[i].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
-            if (mi.Invoke(o, ps.Length == 0 ? null : a) is IEnumerator e && o is MonoBehaviour mb) mb.StartCoroutine(e);
-        });
+        Try(() => { if (mi.Invoke(o, mi.GetParameters().Length == 0 ? null : a) is IEnumerator e && o is MonoBehaviour mb) mb.StartCoroutine(e); });
         return true;
     }
     internal static void Try(Action a) { try { a(); } catch (Exception x) { Debug.LogException(x is TargetInvocationException ? x.InnerException : x); } }
@@ -53,76 +47,60 @@ public static class Engine
         if (!c.m_awoken) { c.m_awoken = true; Call(c, "Awake"); }
         if (!c.m_onEnabled && c.Live) { c.m_onEnabled = true; Call(c, "OnEnable"); }
     }
-    internal static void Sleep(Component c, bool stop)
+    static void Sleep(Component c)
     {
         if (c.m_onEnabled) { c.m_onEnabled = false; Call(c, "OnDisable"); }
-        if (stop) foreach (var co in s_cos) if (co.m_owner == c) co.m_done = true;
+        foreach (var co in s_cos) if (co.m_owner == c) co.m_done = true;
     }
     internal static void Changed(GameObject g, bool was)
     {
         bool now = g.activeInHierarchy;
-        if (was != now) foreach (var x in Tree(g, false).ToList()) foreach (var c in x.m_comps.ToArray()) if (now) Wake(c); else Sleep(c, true);
+        if (was != now) foreach (var x in Tree(g, false).ToList()) foreach (var c in x.m_comps.ToArray()) if (now) Wake(c); else Sleep(c);
     }
-    internal static void DestroyNow(Object o)
+    static void DestroyNow(Object o)
     {
         if (o is null || o.m_dead) return;
-        if (o is GameObject g)
-        {
-            var cs = Tree(g, true).SelectMany(x => x.m_comps).ToList();
-            foreach (var c in cs) Sleep(c, true);
-            foreach (var c in cs) if (c.m_awoken) Call(c, "OnDestroy");
-            if (g.transform.m_parent != null) g.transform.m_parent.m_children.Remove(g.transform); else s_roots.Remove(g);
-            foreach (var c in cs) c.m_dead = c.m_go.m_dead = true;
-        }
-        else if (o is Transform) Debug.LogError("Destroying the Transform component is not permitted.");
-        else if (o is Component c)
-        {
-            Sleep(c, true);
-            if (c.m_awoken) Call(c, "OnDestroy");
-            c.m_go.m_comps.Remove(c); c.m_dead = true;
-        }
-        else o.m_dead = true;
+        var g = o as GameObject;
+        var cs = g != null ? Tree(g, true).SelectMany(x => x.m_comps).ToList() : new List<Component> { (Component)o };
+        cs.ForEach(Sleep);
+        foreach (var c in cs) if (c.m_awoken) Call(c, "OnDestroy");
+        if (g == null) cs[0].m_go.m_comps.Remove(cs[0]);
+        else if (g.transform.m_parent != null) g.transform.m_parent.m_children.Remove(g.transform); else s_roots.Remove(g);
+        foreach (var c in cs) { c.m_dead = true; if (g != null) c.m_go.m_dead = true; }
         s_invokes.RemoveAll(i => i.mb.m_dead);
     }
 
     // Instantiate: a fresh copy of the serialized fields; references inside the copied tree point into the copy.
     internal static Object Clone(Object o, Transform parent, bool stays)
     {
-        if (o is null) throw new ArgumentException("The Object you want to instantiate is null.");
         var map = new Dictionary<Object, Object>();
-        var g = o as GameObject ?? (o as Component)?.m_go;
-        if (g == null) { var c = (Object)typeof(object).GetMethod("MemberwiseClone", F).Invoke(o, null); c.m_name += "(Clone)"; return c; }
-        var r = CloneTrees(new[] { g }, map, false, parent, stays)[0];
+        var s = o as GameObject ?? ((Component)o).m_go;
+        var r = CloneTrees(new[] { s }, map)[0];
         r.m_name += "(Clone)";
+        Place(r, s.transform, parent, stays);
         Activate(r);
         return map[o];
     }
-    internal static void Activate(GameObject r) { if (r.activeInHierarchy) Changed(r, false); }
-    internal static List<GameObject> CloneTrees(IList<GameObject> srcs, Dictionary<Object, Object> map, bool dormant, Transform parent, bool stays)
+    static void Activate(GameObject r) { if (r.activeInHierarchy) Changed(r, false); }
+    internal static List<GameObject> CloneTrees(IList<GameObject> srcs, Dictionary<Object, Object> map)
     {
         var pairs = new List<(Component, Component)>();
         var outs = srcs.Select(s => Copy(s, null, map, pairs)).ToList();
         foreach (var (s, d) in pairs) CopyFields(s, d, map);
-        for (int i = 0; i < outs.Count && !dormant; i++)
-        {
-            var r = outs[i]; var st = srcs[i].transform; var t = r.transform;
-            foreach (var x in Tree(r, true).Skip(1)) x.m_dormant = false;
-            if (parent == null || stays) { t.localPosition = st.position; t.localRotation = st.rotation; }
-            if (parent != null) { t.Attach(parent); if (stays) { t.position = st.position; t.rotation = st.rotation; } }
-            r.m_dormant = false;
-            if (parent == null) s_roots.Add(r);
-        }
         return outs;
+    }
+    static void Place(GameObject r, Transform st, Transform parent, bool stays)
+    {
+        var t = r.transform;
+        foreach (var x in Tree(r, true)) x.m_dormant = false;
+        if (parent == null) { t.localPosition = st.position; t.localRotation = st.rotation; s_roots.Add(r); }
+        else { t.Attach(parent); if (stays) { t.position = st.position; t.rotation = st.rotation; } }
     }
     static GameObject Copy(GameObject s, Transform parent, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
     {
         var g = new GameObject(s.m_name, true) { m_active = s.m_active };
         map[s] = g;
-        foreach (var c in s.m_comps.Where(c => !c.m_dead))
-        {
-            var d = g.AddRaw(c.GetType()); map[c] = d; pairs.Add((c, d));
-            if (c is Behaviour b) ((Behaviour)d).m_enabled = b.m_enabled;
-        }
+        foreach (var c in s.m_comps.Where(c => !c.m_dead)) { var d = g.AddRaw(c.GetType()); map[c] = d; pairs.Add((c, d)); }
         if (parent != null) g.transform.Attach(parent);
         foreach (var ch in s.transform.m_children.Where(ch => !ch.m_dead).ToList()) Copy(ch.m_go, g.transform, map, pairs);
         return g;
@@ -141,23 +119,19 @@ public static class Engine
         var t = v?.GetType();
         if (v == null || t.IsValueType || v is string) return v;
         if (v is IList l && (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
-        {
-            var xs = l.Cast<object>().Select(e => CV(e, map)).Select(x => x == Skip ? null : x).ToList();
-            if (t.IsArray) { var r = Array.CreateInstance(t.GetElementType(), xs.Count); for (int i = 0; i < xs.Count; i++) r.SetValue(xs[i], i); return r; }
-            var n = (IList)Activator.CreateInstance(t); xs.ForEach(x => n.Add(x)); return n;
-        }
+            return Resources.MakeList(t, l.Cast<object>().Select(e => CV(e, map)).Select(x => x == Skip ? null : x).ToList());
         if (t.Assembly == typeof(object).Assembly || !t.IsDefined(typeof(SerializableAttribute), false)) return Skip;
         var c = Activator.CreateInstance(t, true);
         CopyFields(v, c, map);
         return c;
     }
 
-    // One frame: Start, FixedUpdate (2D bodies move), Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, Destroy.
+    // One frame: Start, FixedUpdate (2D bodies move), Update, Invoke, coroutines, end-of-frame coroutines, Destroy.
     public static void Step()
     {
         float now = Time.realtimeSinceStartup, ud = s_last < 0 ? 1 / 60f : Mathf.Min(now - s_last, 1 / 3f);
         s_last = now;
-        Time.frameCount++; Time.unscaledDeltaTime = ud;
+        Time.frameCount++;
         Time.deltaTime = ud * Time.timeScale; Time.time += Time.deltaTime;
         var next = s_next.ToList(); s_next.Clear();
         next.ForEach(Try);
@@ -174,10 +148,10 @@ public static class Engine
             Call(i.mb, i.m);
         }
         RunCos(false);
-        Phase("LateUpdate");
         RunCos(true);
         Input.s_down.Clear();
-        foreach (var d in s_destroy.Where(d => d.t <= Time.time).ToList()) { s_destroy.Remove(d); DestroyNow(d.o); }
+        var dead = s_destroy.ToList(); s_destroy.Clear();
+        dead.ForEach(DestroyNow);
     }
     static void Phase(string n) { foreach (var c in Comps()) if (c.m_started && c.Live) Call(c, n); }
     static void RunCos(bool eof)
@@ -189,7 +163,6 @@ public static class Engine
             {
                 WaitForEndOfFrame => eof,
                 _ when eof => false,
-                Coroutine o => o.m_done,
                 WaitForSeconds => Time.time >= c.m_until && c.m_frame < Time.frameCount,
                 _ => c.m_frame < Time.frameCount,
             };
@@ -213,11 +186,13 @@ public static class Engine
     }
 
     // The player's side.
-    public static bool Quitting => Application.s_quit;
     public static void LoadScene(string resourcePath)
     {
         var s = Resources.Load<GameObject>(resourcePath) ?? throw new Exception("No scene " + resourcePath);
-        CloneTrees(s.transform.m_children.Select(t => t.m_go).ToList(), new(), false, null, false).ForEach(Activate);
+        var srcs = s.transform.m_children.Select(t => t.m_go).ToList();
+        var roots = CloneTrees(srcs, new());
+        for (int i = 0; i < roots.Count; i++) Place(roots[i], srcs[i].transform, null, false);
+        roots.ForEach(Activate);
     }
     public static void Run(double seconds)
     {
@@ -229,7 +204,7 @@ public static class Engine
             Step();
             double sl = 1.0 / Math.Max(Application.targetFrameRate, 30) - (Time.realtimeSinceStartup - f);
             if (sl > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(sl));
-        } while (Time.realtimeSinceStartup < end && !Quitting);
+        } while (Time.realtimeSinceStartup < end);
     }
     internal static GameObject Find(string path, bool lax)
     {
@@ -247,9 +222,8 @@ public static class Engine
         var g = Find(name);
         for (var t = g?.transform; t != null; t = t.m_parent)
         {
-            var hs = t.m_go.m_comps.OfType<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
-            var d = new PointerEventData(EventSystem.current) { pointerPress = t.m_go };
-            hs.ForEach(h => Try(() => a(h, d)));
+            var hs = t.m_go.m_comps.Where(c => c.Live).OfType<T>().ToList();
+            hs.ForEach(h => Try(() => a(h, new PointerEventData())));
             if (hs.Count > 0) break;
         }
         return g != null;
@@ -258,25 +232,21 @@ public static class Engine
     public static bool PointerUp(string name) => Exec<IPointerUpHandler>(name, (h, d) => h.OnPointerUp(d));
     public static bool Tap(string name) => PointerDown(name) && PointerUp(name) && Exec<IPointerClickHandler>(name, (h, d) => h.OnPointerClick(d));
     public static void PressKey(KeyCode k) => Input.s_down.Add(k);
-    // The physics contact: OnTriggerEnter2D when either collider is a trigger, else OnCollisionEnter2D, to both sides (and their bodies).
     public static bool Hit(string a, string b)
     {
         GameObject ga = Find(a), gb = Find(b);
         if (ga == null || gb == null) return false;
         Collider2D ca = ga.GetComponent<Collider2D>(), cb = gb.GetComponent<Collider2D>();
         bool trig = ca?.isTrigger == true || cb?.isTrigger == true;
-        Contact(ga, ca, gb, cb, trig); Contact(gb, cb, ga, ca, trig);
+        Contact(ga, gb, cb, trig); Contact(gb, ga, ca, trig);
         return true;
     }
-    static void Contact(GameObject self, Collider2D mine, GameObject other, Collider2D theirs, bool trig)
+    static void Contact(GameObject self, GameObject other, Collider2D theirs, bool trig)
     {
-        var rb = mine?.attachedRigidbody?.m_go;
-        object arg = trig ? theirs : new Collision2D { gameObject = other, collider = theirs, otherCollider = mine, rigidbody = theirs?.attachedRigidbody };
-        foreach (var t in rb != null && rb != self ? new[] { self, rb } : new[] { self })
-            foreach (var c in t.m_comps.ToArray()) Call(c, trig ? "OnTriggerEnter2D" : "OnCollisionEnter2D", arg);
+        object arg = trig ? theirs : new Collision2D { gameObject = other, collider = theirs };
+        foreach (var c in self.m_comps.ToArray()) Call(c, trig ? "OnTriggerEnter2D" : "OnCollisionEnter2D", arg);
     }
     public static void Broadcast(string method, params object[] args) { foreach (var c in Comps()) Call(c, method, args); }
-    // The active hierarchy: indented names, Text contents, buttons, the state each animator plays.
     public static string Show()
     {
         var sb = new StringBuilder();
@@ -294,6 +264,6 @@ public static class Engine
         s_roots.ToList().ForEach(DestroyNow);
         s_roots.Clear(); s_cos.Clear(); s_invokes.Clear(); s_destroy.Clear(); s_next.Clear(); Input.s_down.Clear();
         Resources.s_cache.Clear(); PlayerPrefs.Reload();
-        Time.timeScale = 1; Application.s_quit = false; s_last = -1;
+        Time.timeScale = 1; s_last = -1;
     }
 }
