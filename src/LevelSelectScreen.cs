@@ -51,8 +51,6 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
     {
         base.Start();
         m_XPBarGO.ShowToolTip();
-        // Rows are counted after ReloadData is called here.
-        m_tableView.ReloadData();
 
         int levelCount = MonoSingleton<LevelManager>.Instance.GetLevelCount();
         // Pads the count to at least one full block so the list is never shorter than one title
@@ -65,6 +63,7 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         // One title per RowsPerBlock level rows, e.g. 40 levels, 5 per row, 4 rows per block: 8
         // level rows plus 2 titles = 10.
         m_nRows = numBlocks + ((numBlocks + m_cellConfig.RowsPerBlock - 1) / m_cellConfig.RowsPerBlock); //number of titles
+        m_tableView.ReloadData();
 
         GeneralEvents.SystemBackPressed += OnBackPressed;
 

@@ -20,7 +20,6 @@ namespace Tacticsoft
     public class TableView : MonoBehaviour
     {
         private ITableViewDataSource m_dataSource;
-        private bool m_requiresReload;
         private float[] m_heights = new float[0];
         private float m_scrollY;
         private Transform m_content;
@@ -30,7 +29,7 @@ namespace Tacticsoft
         public ITableViewDataSource dataSource
         {
             get { return m_dataSource; }
-            set { m_dataSource = value; m_requiresReload = true; }
+            set { m_dataSource = value; }
         }
 
         public float scrollY
@@ -39,19 +38,11 @@ namespace Tacticsoft
             set { m_scrollY = Mathf.Clamp(value, 0f, Mathf.Max(0f, Top(m_heights.Length) - ((RectTransform)transform).rect.height)); Layout(); }
         }
 
-        private void Update()
-        {
-            if (m_requiresReload) ReloadData();
-        }
-
-        // As in the library, a reload that finds no rows stays pending for the next Update.
         public void ReloadData()
         {
             m_heights = new float[m_dataSource.GetNumberOfRowsForTableView(this)];
             for (int i = 0; i < m_heights.Length; i++) m_heights[i] = m_dataSource.GetHeightForRowInTableView(this, i);
             foreach (int row in new List<int>(m_visible.Keys)) Recycle(row);
-            if (m_heights.Length == 0) return;
-            m_requiresReload = false;
             scrollY = m_scrollY;
         }
 
