@@ -19,6 +19,8 @@ public static class Program
             Engine.Run(0.1);
         }
         Engine.Broadcast("OnApplicationQuit");
+        // Quitting destroys the scene, as the engine does.
+        Engine.Reset();
     }
 
     static void Do(string[] a)
