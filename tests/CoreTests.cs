@@ -14,7 +14,7 @@ public class CoreTests
 {
     static void FreshEngine()
     {
-        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", LifecycleTests.NewDataDir());
+        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", PlayerRun.NewDataDir());
         Engine.Reset();
     }
 

@@ -19,7 +19,7 @@ public class CrashTests
     // The server's data with these game settings.
     static string ServerData(string settings)
     {
-        string dir = LifecycleTests.NewDataDir();
+        string dir = PlayerRun.NewDataDir();
         foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
             File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
         string path = Path.Combine(dir, "game.json");
@@ -31,9 +31,7 @@ public class CrashTests
 
     static string PlayerDir()
     {
-        string d = LifecycleTests.NewDataDir();
-        File.WriteAllText(Path.Combine(d, "save_BUCKET_PROGRESS.json"), "{\"ftue_done\":1,\"max_level_completed\":2}");
-        return d;
+        return PlayerRun.NewDataDir("{\"ftue_done\":1,\"max_level_completed\":2}");
     }
 
     // s[k] is the k-th `show` and the log after it.
@@ -117,7 +115,7 @@ public class CrashTests
     [Fact]
     public void InterstitialGateAndCooldowns()
     {
-        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", LifecycleTests.NewDataDir());
+        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", PlayerRun.NewDataDir());
         Engine.Reset();
         ResetCooldowns();
         try

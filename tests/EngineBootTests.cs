@@ -8,15 +8,14 @@ public class EngineBootTests
     public void BootShowsTutorialWithLevelAndCar_ThenHomeOnceTutorialIsDone()
     {
         using var server = new ServerRun();
-        string dir = LifecycleTests.NewDataDir();
+        string dir = PlayerRun.NewDataDir();
         string first = PlayerRun.Run("wait 0.5\nshow", dir, server.Url);
         Assert.Matches(@"(?m)^\s*FTUEScreen", first);
         Assert.Matches(@"(?m)^\s*Level\(Clone\)", first);
         Assert.Matches(@"(?m)^\s*CarDefault\(Clone\)", first);
         Assert.DoesNotMatch(@"(?m)^\s*HomeScreen", first);
 
-        string done = LifecycleTests.NewDataDir();
-        File.WriteAllText(Path.Combine(done, "save_BUCKET_PROGRESS.json"), "{\"ftue_done\":1}");
+        string done = PlayerRun.NewDataDir("{\"ftue_done\":1}");
         string second = PlayerRun.Run("wait 0.5\nshow", done, server.Url);
         Assert.Matches(@"(?m)^\s*HomeScreen", second);
         Assert.DoesNotMatch(@"(?m)^\s*FTUEScreen", second);

@@ -8,18 +8,11 @@ using Xunit;
 // Issue 8 through the player: pause/resume, session counters, the back key.
 public class LifecycleTests
 {
-    public static string NewDataDir()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "skidz-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     [Fact]
     public void PauseLogsSessionAndSchedulesPushes_ResumeCancelsThem()
     {
         using var server = new ServerRun();
-        string log = PlayerRun.Run("wait 2\npause\nresume\npause\nquit", NewDataDir(), server.Url);
+        string log = PlayerRun.Run("wait 2\npause\nresume\npause\nquit", PlayerRun.NewDataDir(), server.Url);
         // The second pause comes straight after the resume restarted the clock: under a second, no event.
         MatchCollection sessions = Regex.Matches(log, @"\[Analytics\] session_length start_time=\d+ end_time=\d+ session_length=(\d+)");
         Assert.Single(sessions);
@@ -36,7 +29,7 @@ public class LifecycleTests
     [Fact]
     public void EachStartCountsASession_ThisVersionCountResetsOnANewVersion()
     {
-        string dir = NewDataDir();
+        string dir = PlayerRun.NewDataDir();
         PlayerRun.Run("quit", dir, null, true);
         PlayerRun.Run("quit", dir, null, true);
         Assert.Equal(2, (int)Stats(dir)["sessions_played"]);
@@ -55,8 +48,7 @@ public class LifecycleTests
     [Fact]
     public void BackKeyOnLevelSelectReturnsHome()
     {
-        string dir = NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "save_BUCKET_PROGRESS.json"), "{\"ftue_done\":1}");
+        string dir = PlayerRun.NewDataDir("{\"ftue_done\":1}");
         string log = PlayerRun.Run("tap Play\nwait 1\nshow\nkey Escape\nwait 1\nshow\nquit", dir, null, true);
         int back = log.IndexOf("[Audio] button_back");
         Assert.InRange(log.IndexOf("  LevelSelectScreen"), 0, back);

@@ -10,13 +10,7 @@ using Xunit;
 public class MenuTests
 {
     // A data dir whose save has the tutorial done, plus progress keys.
-    static string Dir(string progress = "")
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "skidz-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "save_BUCKET_PROGRESS.json"), "{\"ftue_done\":1" + progress + "}");
-        return dir;
-    }
+    static string Dir(string progress = "") => PlayerRun.NewDataDir("{\"ftue_done\":1" + progress + "}");
 
     // Piece i (from 1) starts with the i-th `show` and runs to the next one.
     static string[] Shows(string log) => log.Split("\nBootstrap\n");

@@ -7,6 +7,15 @@ using System.IO;
 
 public static class PlayerRun
 {
+    // A new empty data folder; with progress, its save already holds those progress keys.
+    public static string NewDataDir(string progress = null)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "skidz-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        if (progress != null) File.WriteAllText(Path.Combine(dir, "save_BUCKET_PROGRESS.json"), progress);
+        return dir;
+    }
+
     public static string Run(string commands, string dataDir, string serverUrl = null, bool offline = false, int timeoutSeconds = 120)
     {
         var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"")

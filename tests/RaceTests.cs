@@ -17,8 +17,7 @@ public class RaceTests
     public void LevelFromLevelSelectIsRacedLapByLapToItsWin()
     {
         using var s = new ServerRun();
-        string dir = LifecycleTests.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "save_BUCKET_PROGRESS.json"), "{\"ftue_done\":1,\"max_level_completed\":2}");
+        string dir = PlayerRun.NewDataDir("{\"ftue_done\":1,\"max_level_completed\":2}");
         string log = PlayerRun.Run("wait 2\ntap Play\nwait 0.3\ntap Level3\nwait 0.3\ntap TapToStart\ndown Left\nwait 0.3\nup Left\n"
             + "down Right\nup Right\nhit CarBody XPPickup\nwait 0.5\nshow\nhit CarBody Finish\nshow\nhit CarBody Finish\nwait 0.3\nshow\ntap WinNext\nwait 0.3\nshow", dir, s.Url);
         Assert.DoesNotContain("No active object", log);
@@ -36,7 +35,7 @@ public class RaceTests
 
     static LevelManager FreshLevel(params string[] tracks)
     {
-        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", LifecycleTests.NewDataDir());
+        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", PlayerRun.NewDataDir());
         Engine.Reset();
         SkidzSaveManager.Instance.Touch();
         var lm = Object.Instantiate(Resources.Load<GameObject>("Scene").transform.Find("LevelManager").gameObject).GetComponent<LevelManager>();

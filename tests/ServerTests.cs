@@ -10,13 +10,6 @@ using Xunit;
 // The backend SDK stand-in (stubs/Kanga) against the server stand-in (stubs/Server), through the player.
 public class ServerTests
 {
-    private static string NewDataDir()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "skidz-server-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        return dir;
-    }
-
     private static string LevelOrder()
     {
         string file = Path.Combine(AppContext.BaseDirectory, "data", "level_order.json");
@@ -29,7 +22,7 @@ public class ServerTests
     {
         using var server = new ServerRun();
         Environment.SetEnvironmentVariable("SKIDZ_SERVER_URL", server.Url);
-        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", NewDataDir());
+        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", PlayerRun.NewDataDir());
         try
         {
             Engine.Reset();
@@ -64,7 +57,7 @@ public class ServerTests
     public void TheFirstStartThroughThePlayerGetsLevelsNewPlayerAndPushSettings()
     {
         using var server = new ServerRun();
-        string output = PlayerRun.Run("wait 1.5\npause\nquit", NewDataDir(), server.Url);
+        string output = PlayerRun.Run("wait 1.5\npause\nquit", PlayerRun.NewDataDir(), server.Url);
 
         Assert.Contains("[Kanga] GET /toast/levels: 16 hits " + LevelOrder(), output);
         Assert.Contains("[Kanga] new player player_", output);
@@ -74,7 +67,7 @@ public class ServerTests
     [Fact]
     public void AStartWithTheServerDownGetsTheCachedLevels()
     {
-        string dir = NewDataDir();
+        string dir = PlayerRun.NewDataDir();
         string url;
         using (var server = new ServerRun())
         {
@@ -92,7 +85,7 @@ public class ServerTests
     public void UpdateAvailableShowsTheForceUpgradePopup()
     {
         using var server = new ServerRun("--update");
-        string output = PlayerRun.Run("wait 1.5\nshow\nquit", NewDataDir(), server.Url);
+        string output = PlayerRun.Run("wait 1.5\nshow\nquit", PlayerRun.NewDataDir(), server.Url);
 
         Assert.Contains("[Kanga] update available", output);
         Assert.Contains("ForceUpgradePopup", output.Substring(output.LastIndexOf("[Kanga] update available")));
@@ -101,7 +94,7 @@ public class ServerTests
     [Fact]
     public void RedirectSwitchesToUatAndTheQueueGoesOn()
     {
-        string dir = NewDataDir();
+        string dir = PlayerRun.NewDataDir();
         using var server = new ServerRun("--redirect");
         string first = PlayerRun.Run("wait 1.5\nquit", dir, server.Url);
         string second = PlayerRun.Run("wait 1.5\nquit", dir, server.Url);

@@ -11,7 +11,7 @@ public class TutorialTests
     public void TutorialHoldsAtEachPromptUntilThatSideIsPressed_ThenLevelOne_ThenHomeOnANewStart()
     {
         using var s = new ServerRun();
-        string dir = LifecycleTests.NewDataDir();
+        string dir = PlayerRun.NewDataDir();
         string log = PlayerRun.Run("wait 1\nshow\nwait 1\ndown Right\nup Right\nshow\ndown Left\nup Left\nwait 1.5\nshow\n"
             + "wait 1\nshow\ndown Right\nup Right\nwait 2.5\nshow", dir, s.Url);
         Assert.DoesNotContain("No active object", log);
@@ -28,7 +28,7 @@ public class TutorialTests
     [Fact]
     public void CarDrivesWhenStarted_SteersWhileHeld_SkidsOnOil_CrashesOnce()
     {
-        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", LifecycleTests.NewDataDir());
+        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", PlayerRun.NewDataDir());
         Engine.Reset();
         var car = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Cars/CarDefault")).GetComponent<Car>();
         Object.Instantiate(Resources.Load<GameObject>("Prefabs/Tracks/Track2"));
