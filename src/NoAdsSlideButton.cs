@@ -34,11 +34,12 @@ public class NoAdsSlideButton : BaseBehaviour
     public void OnPressed()
     {
         Dispatcher.SendEvent("no_ads_pressed");
-        // The store is not part of the game: the purchase is only requested, never granted here.
-        Debug.Log("[Store] no-ads purchase requested; purchased = " + ProductManager.Instance.HasPurchasedNoAds());
-        if (ProductManager.Instance.HasPurchasedNoAds())
+        ProductManager.Instance.PurchaseNoAds(bought =>
         {
-            Hide();
-        }
+            if (bought)
+            {
+                Hide();
+            }
+        });
     }
 }

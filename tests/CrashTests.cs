@@ -59,10 +59,11 @@ public class CrashTests
     [Fact]
     public void ContinueNeedsLap2AndRaceTime_VideoContinues_NoSecondOffer_Retry_LevelSelect()
     {
-        string[] s = Run("{'crashPopupMinRaceTimeForAds':1000}", Start + Go + "wait 1.2\n" + Crash + "show\n" + Retry + Go + Lap2 + Crash
+        string[] s = Run("{'crashPopupMinRaceTimeForAds':1000}", Start + Go + "wait 1.2\n" + Crash + "tap NoAds\nwait 0.4\nshow\n" + Retry + Go + Lap2 + Crash
             + "show\n" + Retry + Go + "wait 1.2\n" + Lap2 + Crash + "show\ntap WatchVideoButton\nwait 1\nshow\n" + Go + "wait 0.3\n" + Crash
             + "show\n" + Retry + "show\n" + Go + Crash + "tap LevelSelect\nwait 1\nshow\n", 7);
-        Check(s[1], "Retry [button]", "WatchVideoButton");
+        Check(s[0], "[Store] purchase of skidz_no_ads_1: not bought");
+        Check(s[1], "Retry [button]|NoAdsSlideButton <SlideIn", "WatchVideoButton");
         Check(s[2], "Retry [button]", "WatchVideoButton");
         Check(s[3], "FailedLevel \"Level 3\"|WatchVideoButton [button]|Retry [button]|Lap \"Lap 2/2\"|[Ads] rewarded video Finished");
         Assert.Matches("FailedXP \"\\+\\d+ XP\"", s[3]);

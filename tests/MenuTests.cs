@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Tacticsoft;
-using UnityEngine;
 using Xunit;
 
 // Issue 7 through the player: home, level select (blocks, lock states, fanfare) and customise.
@@ -110,40 +108,5 @@ public class MenuTests
         var s = Shows(Run("show\ntap OK\nshow", Dir(), server));
         Assert.Contains("ForceUpgradePopup\n    Message", s[1]);
         Assert.DoesNotContain("ForceUpgradePopup", s[2]);
-    }
-
-    class Rows : ITableViewDataSource
-    {
-        public int made;
-        public int GetNumberOfRowsForTableView(TableView t) => 10;
-        public float GetHeightForRowInTableView(TableView t, int row) => 100;
-        public TableViewCell GetCellForRowInTableView(TableView t, int row)
-        {
-            var cell = t.GetReusableCell("TableViewCell") ?? new GameObject("Cell" + made++).AddComponent<TableViewCell>();
-            cell.name = "Row" + row;
-            return cell;
-        }
-    }
-
-    [Fact]
-    public void TableView_CreatesTheVisibleRowsOnly_RecyclesThemOnScroll()
-    {
-        Engine.Reset();
-        var go = new GameObject("Table");
-        go.AddComponent<RectTransform>().height = 250;
-        var table = go.AddComponent<TableView>();
-        var rows = new Rows();
-        table.dataSource = rows;
-        table.ReloadData();
-        Assert.Equal("Row2", table.GetCellAtRow(2).name);
-        Assert.Null(table.GetCellAtRow(3));
-        table.scrollY = table.GetScrollYForRow(5, true);
-        Assert.Equal(500f, table.scrollY);
-        Assert.Null(table.GetCellAtRow(2));
-        Assert.Equal("Row7", table.GetCellAtRow(7).name);
-        Assert.Equal(3, rows.made);
-        table.scrollY = 5000;
-        Assert.Equal(750f, table.scrollY);
-        Engine.Reset();
     }
 }

@@ -12,9 +12,17 @@ public class Products { public virtual string GetNoAdsProduct() => null; }
 // The store stand-in: nothing is ever bought.
 public class ProductManager : MonoSingleton<ProductManager>
 {
+    private Products m_products;
+
     protected override void Init() { }
-    public void RegisterProducts(Products products) { }
+    public void RegisterProducts(Products products) => m_products = products;
     public bool HasPurchasedNoAds() => false;
+
+    public void PurchaseNoAds(Action<bool> onResult)
+    {
+        Debug.Log("[Store] purchase of " + m_products?.GetNoAdsProduct() + ": not bought");
+        onResult(false);
+    }
 }
 
 // Inventory items from the server (documents of type "inventory_item"), cached.

@@ -1,4 +1,4 @@
-// Stand-in for the engine's player: creates the scene, runs frames and reads the commands of DESIGN.md from stdin.
+// Stand-in for the engine's player: creates the scene, runs frames and reads the commands of the README's command table from stdin.
 using System;
 using System.Globalization;
 using UnityEngine;
