@@ -221,9 +221,8 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         m_tableView.scrollY = oldScroll;
 
         m_championshipAnimationText.text = TextManager.Get("LevelSelect.Level" + (groupId - 1).ToString());
-        // Indexes Configurations directly, without the modulo used for cells, so groupId - 1 must
-        // be within the array.
-        Color color = m_cellConfig.Configurations[(groupId-1)].BackgroundColor;
+        // Configurations repeat, as for the cells.
+        Color color = m_cellConfig.Configurations[(groupId-1) % m_cellConfig.Configurations.Length].BackgroundColor;
         m_championshipAnimationText.color = color;
         m_championshipBackground.color = color;
         m_championshipCupBackground.color = color;

@@ -104,7 +104,7 @@ public class ShowTrackHelperButton : BaseBehaviour
             //Dont show it
             else
             {
-                // m_visible is left unchanged here, so it can stay true from an earlier game.
+                m_visible = false;
                 m_uiAnimator.PlayAnimation(ANIM_HIDDEN);
             }
         }
@@ -148,7 +148,8 @@ public class ShowTrackHelperButton : BaseBehaviour
         MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE);
 
         bool isNoInternet = (Application.internetReachability == NetworkReachability.NotReachable);
-        if (isNoInternet == true)
+        // The toggle is local; only the video needs a connection.
+        if (isNoInternet == true && LevelManager.Instance.IsVideoForHelperWatched() == false)
         {
             PopupBase.ShowPopup<PopupNoConnection>("Prefabs/PopUps/PopUpNoConnection", null);
         }

@@ -87,20 +87,17 @@ public class SkidzGameSettingsManager : GameSettingsManager
 
 	public static bool CanShowInterstitialAtLocation(string location)
 	{
-		// The shared frequency rules are checked before the location, so a passing check resets
-		// the game counter even for a disabled location.
-		if (CanShowAnyInterstitial())
-		{
-			SkidzGameSettings.AdsSettings adSettings = Instance.GetGameSettings().adsSettings;
+		// The shared frequency rules, whose passing check resets the game counter, are checked
+		// only for an enabled location.
+		SkidzGameSettings.AdsSettings adSettings = Instance.GetGameSettings().adsSettings;
 
-			// The first matching entry wins; later duplicates are ignored.
-			for (int i = 0; i < adSettings.interstitialLocations.Length; i++)
+		// The first matching entry wins; later duplicates are ignored.
+		for (int i = 0; i < adSettings.interstitialLocations.Length; i++)
+		{
+			if (adSettings.interstitialLocations[i].location == location)
 			{
-				if (adSettings.interstitialLocations[i].location == location)
-				{
-					Debugger.Log("found location " + location + ", can show = " + adSettings.interstitialLocations[i].canShow);
-					return adSettings.interstitialLocations[i].canShow;
-				}
+				Debugger.Log("found location " + location + ", can show = " + adSettings.interstitialLocations[i].canShow);
+				return adSettings.interstitialLocations[i].canShow && CanShowAnyInterstitial();
 			}
 		}
 		return false;

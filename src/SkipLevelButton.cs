@@ -28,6 +28,7 @@ public class SkipLevelButton : BaseBehaviour
     private UIAnimator m_uiAnimator = null;
 
     private bool m_visible = false;
+    private bool m_topPosition = true;
 
     protected override void Awake()
     {
@@ -103,19 +104,19 @@ public class SkipLevelButton : BaseBehaviour
             }
 
             m_visible = true;
+            m_topPosition = topPosition;
         }
         else
         {
-            // m_visible is not reset here, so an earlier showing can still make TryRemoveButton
-            // act.
+            m_visible = false;
             m_uiAnimator.PlayAnimation(ANIM_HIDDEN);
         }
     }
 
     private void HandleRaceStarted()
     {
-        // Always slides out the top variant, even if the button came in at the lower position.
-        TryRemoveButton(true);
+        // Slides out the variant matching the position it slid in at.
+        TryRemoveButton(m_topPosition);
     }
 
     private void HandleNewGameStarted()
@@ -175,7 +176,6 @@ public class SkipLevelButton : BaseBehaviour
         LevelManager.Instance.WinRace();
 
         m_button.interactable = false;
-        // Always the top slide-out, whichever position the button is in.
-        m_uiAnimator.PlayAnimation(ANIM_SLIDEOUT);
+        m_uiAnimator.PlayAnimation(m_topPosition ? ANIM_SLIDEOUT : ANIM_SLIDEOUTB);
     }
 }

@@ -19,6 +19,7 @@ public class XPPickup : BaseBehaviour
 
   // Private fields
   private int m_xpToGive = 0;
+  private bool m_collected = false;
   private const float Z_VALUE = -0.5f;
 
   // Public methods
@@ -50,6 +51,13 @@ public class XPPickup : BaseBehaviour
 
   public void Collect()
   {
+    // A contact before the collected animation ends must not give the XP again.
+    if (m_collected)
+    {
+      return;
+    }
+    m_collected = true;
+
     HapticFeedbackManager.LIGHT_IMPACT_HAPTIC.Trigger(false);
 
     MonoSingleton<XPManager>.Instance.GiveXPThisSession(m_xpToGive);

@@ -108,6 +108,38 @@ public class CrashTests
         Check(s[3], "Retry [button]", "WatchVideoButton");
     }
 
+    [Fact]
+    public void SkipAndHelperHiddenInALaterGameStayHiddenWhenItsRaceStarts()
+    {
+        using var server = new ServerRun();
+        Environment.SetEnvironmentVariable("SKIDZ_SERVER_URL", server.Url);
+        Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", PlayerRun.NewDataDir("{\"ftue_done\":1,\"max_level_completed\":2,\"fails_per_level.2\":3}"));
+        try
+        {
+            Engine.Reset();
+            Engine.LoadScene("Scene");
+            Engine.Run(1);
+            Engine.Tap("Play");
+            Engine.Run(0.5);
+            Engine.Tap("Level3");
+            Engine.Run(0.5);
+            Check(Engine.Show(), "SkipLevelButton <SlideIn|ShowTrackHelperButton <RacingLineSlideIn");
+            // The connection is lost before the next game, as a continue starts it.
+            Environment.SetEnvironmentVariable("SKIDZ_OFFLINE", "1");
+            GameEvents.SendNewGameStartedEvent();
+            Engine.Tap("TapToStart");
+            Engine.Run(0.5);
+            Check(Engine.Show(), "SkipLevelButton <Hidden|ShowTrackHelperButton <Hidden");
+        }
+        finally
+        {
+            Engine.Reset();
+            Environment.SetEnvironmentVariable("SKIDZ_OFFLINE", null);
+            Environment.SetEnvironmentVariable("SKIDZ_SERVER_URL", null);
+            Environment.SetEnvironmentVariable("SKIDZ_DATA_DIR", null);
+        }
+    }
+
     static void ResetCooldowns()
     {
         foreach (FieldInfo f in typeof(M).GetFields(BindingFlags.NonPublic | BindingFlags.Static)) f.SetValue(null, 0L);
@@ -130,8 +162,8 @@ public class CrashTests
             Assert.False(M.CanShowAnyInterstitial());
             PlayerPrefs.SetInt(G, 2);
             Assert.False(M.CanShowInterstitialAtLocation("off"));
-            // A passing check resets the games counter, even for a location that is off.
-            Assert.Equal(0, PlayerPrefs.GetInt(G, -1));
+            // A location that is off leaves the games counter as it is.
+            Assert.Equal(2, PlayerPrefs.GetInt(G, -1));
             ads.minGamesBetweenInterstitials = 0;
             Assert.False(M.CanShowInterstitialAtLocation("elsewhere"));
             ads.interstitialStartDelay = int.MaxValue;

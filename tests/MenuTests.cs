@@ -84,6 +84,11 @@ public class MenuTests
         s = Shows(Run("tap Play\nshow\nkey Escape\ntap Play\nshow", dir, server));
         Assert.DoesNotContain("ChampComplete", s[1] + s[2]);
         Assert.Contains("  LevelSelectScreen", s[2]);
+
+        // A fifth championship's banner takes the first block's colours again.
+        string log = Run("tap Play\nshow", Dir(",\"max_level_completed\":60"), server);
+        Assert.Contains("LevelSelectScreen <ChampComplete", log);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]

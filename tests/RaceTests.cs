@@ -19,10 +19,10 @@ public class RaceTests
         using var s = new ServerRun();
         string dir = PlayerRun.NewDataDir("{\"ftue_done\":1,\"max_level_completed\":2}");
         string log = PlayerRun.Run("wait 2\ntap Play\nwait 0.3\ntap Level3\nwait 0.3\ntap TapToStart\ndown Left\nwait 0.3\nup Left\n"
-            + "down Right\nup Right\nhit CarBody XPPickup\nwait 0.5\nshow\nhit CarBody Finish\nshow\nhit CarBody Finish\nwait 0.3\nshow\ntap WinNext\nwait 0.3\nshow", dir, s.Url);
+            + "down Right\nup Right\nhit CarBody XPPickup\nhit CarBody XPPickup\nwait 0.5\nshow\nhit CarBody Finish\nshow\nhit CarBody Finish\nwait 0.3\nshow\ntap WinNext\nwait 0.3\nshow", dir, s.Url);
         Assert.DoesNotContain("No active object", log);
         string[] shows = Shows(log);
-        // Level 3 (lvl_08) has two tracks: Track3 then Track1; its XP is 20, the pickup's 5.
+        // Level 3 (lvl_08) has two tracks: Track3 then Track1; its XP is 20, the pickup's 5, once for two contacts.
         Assert.Contains("Lap \"Lap 1/2\"", shows[0]);
         Assert.DoesNotContain("XPPickup", shows[0]);
         Assert.Contains("Lap \"Lap 2/2\"", shows[1]);
