@@ -17,7 +17,7 @@ public class EndTrackTrigger : MonoBehaviour
 
     private void WinLevel()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.CROSSED_LINE, 2, 1);
-        MonoSingleton<LevelManager>.Instance.WinTrack();
+        AudioManager.Instance.PlayOneShot(AudioClips.CROSSED_LINE, 2, 1);
+        LevelManager.Instance.WinTrack();
     }    
 }

@@ -11,15 +11,15 @@ public class FtueGameMode : GameMode
     {
         Object.Destroy(m_level.gameObject);
         SkidzSaveManager.SetFTUECompeleted();
-        MonoSingleton<GameManager>.Instance.SetGameMode(new SkidzGame());
-        MonoSingleton<GameManager>.Instance.StartGame();
+        GameManager.Instance.SetGameMode(new SkidzGame());
+        GameManager.Instance.StartGame();
     }
 
     public override void StartLevel(Level level = null)
     {
         SkidzScreenManager.PushScreen(SkidzScreenManager.Screen.FTUE_SCREEN,false);
         // The tutorial level is built without an index, so no track is created for it.
-        m_level = MonoSingleton<LevelManager>.Instance.GenerateFtueLevel();
+        m_level = LevelManager.Instance.GenerateFtueLevel();
         m_level.SpawnCar();
         GameEvents.SendNewGameStartedEvent();
         GameEvents.SendCarStartedEvent();

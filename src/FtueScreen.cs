@@ -68,6 +68,6 @@ public class FtueScreen : UI.Screen
 
     private void EndTutorial()
     {
-        MonoSingleton<GameManager>.Instance.EndGame();
+        GameManager.Instance.EndGame();
     }
 }

@@ -78,7 +78,7 @@ public class Level : MonoBehaviour
 
         m_car = Instantiate(carToSpawn, m_carCont).GetComponent<Car>();
 
-		MonoSingleton<PlayerCamera>.Instance.SetCar(m_car);
+		PlayerCamera.Instance.SetCar(m_car);
 	}
 	public void StopCar()
 	{
@@ -90,7 +90,7 @@ public class Level : MonoBehaviour
         GameObject retVal;
 
         // An equipped car skin overrides the level's default car prefab.
-        SkidzInventoryItemAccessor selectedItem = MonoSingleton<InventoryItemThemeManager>.Instance.GetCurrentlyEquippeditemFromCatagory(CATEGORY_CAR) as SkidzInventoryItemAccessor;
+        SkidzInventoryItemAccessor selectedItem = InventoryItemThemeManager.Instance.GetCurrentlyEquippeditemFromCatagory(CATEGORY_CAR) as SkidzInventoryItemAccessor;
 
         if (selectedItem != null)
         {
@@ -116,7 +116,7 @@ public class Level : MonoBehaviour
 			Destroy(m_track.gameObject);
 		}
 
-		string[] tracks = MonoSingleton<LevelManager>.Instance.GetTracks();
+		string[] tracks = LevelManager.Instance.GetTracks();
 
         // Loads by Resources path from the current level's prefabIDs; m_trackIndex must stay below
         // their count.

@@ -65,10 +65,10 @@ public class LevelFailedWidget : BaseBehaviour
         int xpFromLevel = 0;
         if (includeXpEarned)
         {
-            xpFromLevel = MonoSingleton<LevelManager>.Instance.GetCurrentLevelXPEarned();
+            xpFromLevel = LevelManager.Instance.GetCurrentLevelXPEarned();
         }
 
-        int xpFromSession = MonoSingleton<Core.XP.XPManager>.Instance.GetXPAwardedThisSession();
+        int xpFromSession = Core.XP.XPManager.Instance.GetXPAwardedThisSession();
 
         xpFromLevel += xpFromSession;
         return xpFromLevel;
@@ -88,7 +88,7 @@ public class LevelFailedWidget : BaseBehaviour
     private void GiveXP()
     {
         int xp = GetXPGained(false);
-        MonoSingleton<Core.XP.XPManager>.Instance.GiveXP(xp);
+        Core.XP.XPManager.Instance.GiveXP(xp);
     }
 
     public void Initialise(string levelName, NoAdsSlideButton noAdsButton,XPBar xpbar)
@@ -102,7 +102,7 @@ public class LevelFailedWidget : BaseBehaviour
         m_xpToGive = GetXPGained(false);
         if (m_xpGainedText != null)
         {
-            if (!MonoSingleton<Core.XP.XPManager>.Instance.HasUserHitLevelCap())
+            if (!Core.XP.XPManager.Instance.HasUserHitLevelCap())
             {
                 m_xpGainedText.text = string.Format(TextManager.Get("GameScreen.XPGained"), m_xpToGive);
             }
@@ -114,10 +114,10 @@ public class LevelFailedWidget : BaseBehaviour
 
         SkidzGameSettings settings = SkidzGameSettingsManager.Instance.GetGameSettings();
         long timeNeededToRace = settings.crashPopupMinRaceTimeForAds;
-        int currentLap = MonoSingleton<LevelManager>.Instance.GetCurrentLap();
+        int currentLap = LevelManager.Instance.GetCurrentLap();
        
         bool showLastChance = settings.showLastChanceAlways;
-        bool canShowAd = MonoSingleton<Core.Ads.AdsManager>.Instance.CanShowUserRequestedAd(REWARD_AD_LOCATION);
+        bool canShowAd = Core.Ads.AdsManager.Instance.CanShowUserRequestedAd(REWARD_AD_LOCATION);
 
         // The continue offer needs a first crash or always-on setting, enough race time, a lap
         // beyond the first and an available ad.
@@ -191,7 +191,7 @@ public class LevelFailedWidget : BaseBehaviour
 
     private void ShowNoAds()
     {
-        if (!MonoSingleton<ProductManager>.Instance.HasPurchasedNoAds())
+        if (!ProductManager.Instance.HasPurchasedNoAds())
         {
             m_noAdsButton.gameObject.SetActive(true);
             m_noAdsButton.Show();
@@ -228,7 +228,7 @@ public class LevelFailedWidget : BaseBehaviour
             GameScreen.SendGameOverEvent("failed", "game_over", "home");
             AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2);
 
-            MonoSingleton<Core.XP.XPManager>.Instance.ClearXPThisSession();
+            Core.XP.XPManager.Instance.ClearXPThisSession();
 
             HideNoAds();
 
@@ -248,7 +248,7 @@ public class LevelFailedWidget : BaseBehaviour
         GameScreen.SetAnalyticsLastChanceUsed();
         HideNoAds();
         gameObject.SetActive(false);
-        MonoSingleton<LevelManager>.Instance.ContinueFromCurrentTrack();
+        LevelManager.Instance.ContinueFromCurrentTrack();
         GameEvents.SendNewGameStartedEvent();
     }
 
@@ -261,7 +261,7 @@ public class LevelFailedWidget : BaseBehaviour
             GameScreen.SendGameOverEvent("failed", "game_over", "retry");
             AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2);
 
-            MonoSingleton<Core.XP.XPManager>.Instance.ClearXPThisSession();
+            Core.XP.XPManager.Instance.ClearXPThisSession();
 
             HideNoAds();
             // Reset so the continue offer is available again on the restarted run.
@@ -279,7 +279,7 @@ public class LevelFailedWidget : BaseBehaviour
 
     private void RetryAfterAdsAction()
     {
-        MonoSingleton<GameManager>.Instance.Restart();
+        GameManager.Instance.Restart();
     }
 
 }

@@ -52,7 +52,7 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         base.Start();
         m_XPBarGO.ShowToolTip();
 
-        int levelCount = MonoSingleton<LevelManager>.Instance.GetLevelCount();
+        int levelCount = LevelManager.Instance.GetLevelCount();
         // Pads the count to at least one full block so the list is never shorter than one title
         // plus its rows.
         if (levelCount < m_cellConfig.LevelsPerRow * m_cellConfig.RowsPerBlock)
@@ -75,7 +75,7 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         {
             // Waits a frame so the table has laid out its rows before computing the scroll offset.
             StartCoroutine(OneFrameDelayedScroll());
-            MonoSingleton<MenuObserver>.Instance.SetCurrentScreen(GetScreenID());
+            MenuObserver.Instance.SetCurrentScreen(GetScreenID());
         }
     }
 
@@ -176,7 +176,7 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
     {
         // Max unlocked minus one is the level just completed.
         int levelUnlocked = SkidzSaveManager.GetMaxLevelUnlocked()-1; //first level is technically already unlocked, we don't want to trigger for level 1
-        if (s_lastFanfareAnimation != levelUnlocked && MonoSingleton<LevelManager>.Instance.IsLevelEndOfChampionShip(levelUnlocked))
+        if (s_lastFanfareAnimation != levelUnlocked && LevelManager.Instance.IsLevelEndOfChampionShip(levelUnlocked))
         {
             s_lastFanfareAnimation = levelUnlocked;
             SaveDataManager.SetInt("last_championship_fanfare", s_lastFanfareAnimation);
@@ -197,7 +197,7 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         m_uiAnimator.PlayAnimation(ANIM_CHAMPCOMPLETE, () =>
         {
             StartCoroutine(AnimateToScrollY(m_newScroll, FANFARE_SCROLL_TIME));
-            MonoSingleton<MenuObserver>.Instance.SetCurrentScreen(GetScreenID());            
+            MenuObserver.Instance.SetCurrentScreen(GetScreenID());            
         }); 
     }
 

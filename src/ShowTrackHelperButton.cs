@@ -145,7 +145,7 @@ public class ShowTrackHelperButton : BaseBehaviour
     //This gets called by the button
     public void OnPressedButton()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE);
 
         bool isNoInternet = (Application.internetReachability == NetworkReachability.NotReachable);
         // The toggle is local; only the video needs a connection.

@@ -13,7 +13,7 @@ public class SkidzGame : GameMode
 
         SkidzScreenManager.ReplaceScreen(SkidzScreenManager.Screen.GAME_SCREEN, false);
 
-        m_level = MonoSingleton<LevelManager>.Instance.GenerateCurrentLevel();
+        m_level = LevelManager.Instance.GenerateCurrentLevel();
 
         m_level.SpawnCar();
 

@@ -24,7 +24,7 @@ public class SkidzGameSettingsManager : GameSettingsManager
 	{
 		get
 		{
-			return MonoSingleton<GameSettingsManager>.GetTypedInstance<SkidzGameSettingsManager>();
+			return GameSettingsManager.GetTypedInstance<SkidzGameSettingsManager>();
 		}
 	}
 

@@ -28,7 +28,7 @@ public class SkidzServer : Server
   // Public methods
   public static new SkidzServer Instance
   {
-    get { return MonoSingleton<Server>.GetTypedInstance<SkidzServer>(); }
+    get { return Server.GetTypedInstance<SkidzServer>(); }
   }
 
   public void CancelRequestById(string request)

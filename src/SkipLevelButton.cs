@@ -132,7 +132,7 @@ public class SkipLevelButton : BaseBehaviour
     //This gets called by the button
     public void OnPressedButton()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE);
 
         bool isNoInternet = (Application.internetReachability == NetworkReachability.NotReachable);
         if (isNoInternet == true)

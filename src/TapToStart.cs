@@ -39,7 +39,7 @@ public class TapToStart : BaseBehaviour
     //Gets called by the button
     public void OnStartPressed()
     {
-        MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.RACE_START);
+        AudioManager.Instance.PlayOneShot(AudioClips.RACE_START);
 
         m_animator.PlayAnimation(ANIM_TAPPED);
 

@@ -60,10 +60,10 @@ public class XPPickup : BaseBehaviour
 
     HapticFeedbackManager.LIGHT_IMPACT_HAPTIC.Trigger(false);
 
-    MonoSingleton<XPManager>.Instance.GiveXPThisSession(m_xpToGive);
+    XPManager.Instance.GiveXPThisSession(m_xpToGive);
     // The object is destroyed only when the collected animation finishes, via the callback.
     m_animator.PlayAnimation(ANIM_COLLECTED, Die);
-    MonoSingleton<AudioManager>.Instance.PlayOneShot(AudioClips.PICKUP_COLLECTED, AudioFlags.SOUND_FX, 1f);
+    AudioManager.Instance.PlayOneShot(AudioClips.PICKUP_COLLECTED, AudioFlags.SOUND_FX, 1f);
   }
 
   // Private methods

@@ -27,7 +27,7 @@ namespace Core.Utils
 
         public void CancelRequests()
         {
-            MonoSingleton<Server>.Instance.CancelGroupRequest(m_requestGroupId);
+            Server.Instance.CancelGroupRequest(m_requestGroupId);
         }
     }
 }
