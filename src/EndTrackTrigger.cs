@@ -17,7 +17,7 @@ public class EndTrackTrigger : MonoBehaviour
 
     private void WinLevel()
     {
-        AudioManager.Instance.PlayOneShot(AudioClips.CROSSED_LINE, 2, 1);
+        AudioManager.Instance.PlayOneShot(AudioClips.CROSSED_LINE, AudioFlags.SOUND_FX, 1);
         LevelManager.Instance.WinTrack();
     }    
 }

@@ -47,21 +47,21 @@ public class HomeMenu : XPBarScreen
 
     public void OnStartPressed()
     {
-        AudioManager.Instance.PlayOneShot(AudioClips.SFX_PLAY, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.SFX_PLAY, AudioFlags.SOUND_FX);
         SkidzScreenManager.ReplaceScreen(SkidzScreenManager.Screen.LEVEL_SELECT_SCREEN);
     }
 
     public void OnCustomizationPressed()
     {
         Dispatcher.SendEvent("cosmetics_pressed");
-        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioFlags.SOUND_FX);
         SkidzScreenManager.PushScreen(SkidzScreenManager.Screen.CUSTOMIZATION_SCREEN);
     }
 
     public void OnSettingsPressed()
     {
         Dispatcher.SendEvent("settings_pressed");
-        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioFlags.SOUND_FX);
         m_settingsWidget.SetActive(true);
     }
 

@@ -212,7 +212,7 @@ public class LevelFailedWidget : BaseBehaviour
         {
             Destroy( m_WatchVideoTimeSensitiveInstance.gameObject);
         }
-        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_BACK, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_BACK, AudioFlags.SOUND_FX);
 
         m_animator.PlayAnimation(ANIM_LEVELLOSEINTROBPT2);
         ShowNoAds();
@@ -226,7 +226,7 @@ public class LevelFailedWidget : BaseBehaviour
             m_buttonPressed = true;
             Car.IncrementCarSpeed(false);
             GameScreen.SendGameOverEvent("failed", "game_over", "home");
-            AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2);
+            AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioFlags.SOUND_FX);
 
             Core.XP.XPManager.Instance.ClearXPThisSession();
 
@@ -259,7 +259,7 @@ public class LevelFailedWidget : BaseBehaviour
             m_buttonPressed = true;
             Car.IncrementCarSpeed(false);
             GameScreen.SendGameOverEvent("failed", "game_over", "retry");
-            AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2);
+            AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioFlags.SOUND_FX);
 
             Core.XP.XPManager.Instance.ClearXPThisSession();
 

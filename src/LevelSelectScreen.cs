@@ -98,13 +98,13 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
 
     public void OnCostumizationPressed()
     {
-        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_POSITIVE, AudioFlags.SOUND_FX);
         SkidzScreenManager.PushScreen(SkidzScreenManager.Screen.CUSTOMIZATION_SCREEN);
     }
 
     public override void OnBackPressed()
     {
-        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_BACK, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_BACK, AudioFlags.SOUND_FX);
         SkidzScreenManager.ReplaceScreen(SkidzScreenManager.Screen.HOME_SCREEN);        
     }
 
@@ -192,7 +192,7 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         m_newScroll = 0f;
         StartCoroutine(OneFrameDelayedFancyAnimationActions());
 
-        AudioManager.Instance.PlayOneShot(AudioClips.YOU_WIN_CHAMPIONSHIP, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.YOU_WIN_CHAMPIONSHIP, AudioFlags.SOUND_FX);
 
         m_uiAnimator.PlayAnimation(ANIM_CHAMPCOMPLETE, () =>
         {

@@ -71,13 +71,13 @@ public class MonoCategoryCustomiseScreen : XPBarScreen, ITableViewDataSource
     private void ItemEquipped()
     {
         m_hasUserChangedItems = true;
-        AudioManager.Instance.PlayOneShot(AudioClips.EQUIP_CAR, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.EQUIP_CAR, AudioFlags.SOUND_FX);
         m_tableView.ReloadData();
     }
 
     public void OnBackButtonPressed()
     {
-        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_BACK, 2);
+        AudioManager.Instance.PlayOneShot(AudioClips.BUTTON_BACK, AudioFlags.SOUND_FX);
 
         // The change event is sent only if an item was equipped while this screen was open.
         if (m_hasUserChangedItems)
