@@ -96,10 +96,10 @@ public class GameScreen : UI.Screen
     private void ApplyFailedLayout()
     {
         AnimatorStateInfo state = m_failAnimator.GetCurrentAnimatorStateInfo(0);
-        bool b = state.IsName("LevelLoseIntroB");
-        m_videoContainers.SetActive(b || state.IsName("LevelLoseIntroA"));
-        m_noThanksButton.SetActive(b);
-        m_failButtons.SetActive(!b);
+        bool isLayoutB = state.IsName("LevelLoseIntroB");
+        m_videoContainers.SetActive(isLayoutB || state.IsName("LevelLoseIntroA"));
+        m_noThanksButton.SetActive(isLayoutB);
+        m_failButtons.SetActive(!isLayoutB);
     }
 
     private void HandleLevelWon()

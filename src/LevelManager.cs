@@ -235,9 +235,9 @@ public class LevelManager : MonoSingleton<LevelManager>
 	/// </summary>
 	public bool IsLevelEndOfChampionShip(int level)
 	{
-		int levelsPerRows = m_blockInfo.LevelsPerRow * m_blockInfo.RowsPerBlock;
+		int levelsPerChampionship = m_blockInfo.LevelsPerRow * m_blockInfo.RowsPerBlock;
 
-		if (level > 0 && (level + 1) % levelsPerRows == 0)
+		if (level > 0 && (level + 1) % levelsPerChampionship == 0)
 		{
 			return true;
 		}
@@ -285,8 +285,8 @@ public class LevelManager : MonoSingleton<LevelManager>
         // level itself.
         Clear();
 
-		Color level = m_blockInfo.GetConfigForLevel(m_currentLevelIndex).RoadColor;
-		return CreateLevel(level, m_currentLevelIndex);
+		Color roadColor = m_blockInfo.GetConfigForLevel(m_currentLevelIndex).RoadColor;
+		return CreateLevel(roadColor, m_currentLevelIndex);
 	}
 	/// <summary>
 	/// An index of -1 marks the tutorial: Initialise is skipped, so no track is built, and the

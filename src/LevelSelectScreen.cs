@@ -142,7 +142,7 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         }
 
         int modRow = m_cellConfig.RowsPerBlock + 1;
-        int rowsPerblock = m_cellConfig.LevelsPerRow;
+        int levelsPerRow = m_cellConfig.LevelsPerRow;
         int block = row/modRow;
         int configID = block % m_cellConfig.Configurations.Length;
         LevelBlockConfig.Config config;        
@@ -157,8 +157,8 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         {
             // Subtracts the title rows up to and including this block, e.g. 4 rows per block, 5
             // per row, row 6: 30 - 10 = 20, the first level of block 1.
-            int levels = row * rowsPerblock - rowsPerblock * (block + 1);
-            cell.Init(levels, rowsPerblock, config);
+            int firstLevel = row * levelsPerRow - levelsPerRow * (block + 1);
+            cell.Init(firstLevel, levelsPerRow, config);
         }
 
         return cell;

@@ -16,9 +16,9 @@ public class SkidzGameSettingsManager : GameSettingsManager
   /// These timestamps are static and start at 0, so every cooldown counts as passed until an ad is
   /// shown in this process.
   /// </summary>
-  private static long m_timeSinceLastRewardAd = 0;
-	private static long m_timeSinceLastInterstitial = 0;
-	private static long m_timeSinceLastGameInterstitial = 0;
+  private static long m_lastRewardAdTime = 0;
+	private static long m_lastInterstitialTime = 0;
+	private static long m_lastGameInterstitialTime = 0;
 
 	public static new SkidzGameSettingsManager Instance
 	{
@@ -45,7 +45,7 @@ public class SkidzGameSettingsManager : GameSettingsManager
 
 	public static void SetInterstialTimeGame()
 	{
-		m_timeSinceLastGameInterstitial = Date.GetEpochTimeMills();
+		m_lastGameInterstitialTime = Date.GetEpochTimeMills();
 	}
 
 
@@ -54,20 +54,19 @@ public class SkidzGameSettingsManager : GameSettingsManager
 		SkidzGameSettings.AdsSettings adSettings = Instance.GetGameSettings().adsSettings;
 
 		long currentTimeMilliseconds = Date.GetEpochTimeMills();
-		// realtimeSinceStartup is in seconds; multiplying by 1000 makes this milliseconds despite
-		// the name. After 5 s it is 5000.
-		long upTimeSeconds = (long)(UnityEngine.Time.realtimeSinceStartup * 1000);
+		// realtimeSinceStartup is in seconds, so after 5 s this is 5000.
+		long upTimeMilliseconds = (long)(UnityEngine.Time.realtimeSinceStartup * 1000);
 		// Counted in PlayerPrefs rather than the save buckets, so the count survives restarts.
 		int gamesSinceLastInterstitial = UnityEngine.PlayerPrefs.GetInt(GAMES_SINCE_LAST_INTERSTITIAL, 0);				
 		int sessionsPlayed = SaveDataManager.GetInt("sessions_played", 0);
 
-		bool isOverRewardInterstitialCooldown = currentTimeMilliseconds - m_timeSinceLastRewardAd > adSettings.rewardAdsInterstitialCoolDown;
-		bool isOverInterstitialGlobalCooldown = currentTimeMilliseconds - m_timeSinceLastInterstitial > adSettings.interstitialGlobalCoolDown;
+		bool isOverRewardInterstitialCooldown = currentTimeMilliseconds - m_lastRewardAdTime > adSettings.rewardAdsInterstitialCoolDown;
+		bool isOverInterstitialGlobalCooldown = currentTimeMilliseconds - m_lastInterstitialTime > adSettings.interstitialGlobalCoolDown;
 		// Both delays are measured from app start, and the first-time delay applies only to the
 		// first session.
-		bool isOverStartDelay = (upTimeSeconds > adSettings.interstitialStartDelay) && (sessionsPlayed > 1 || upTimeSeconds > adSettings.firstTimeInterstitialStartDelay);
+		bool isOverStartDelay = (upTimeMilliseconds > adSettings.interstitialStartDelay) && (sessionsPlayed > 1 || upTimeMilliseconds > adSettings.firstTimeInterstitialStartDelay);
 		bool isOverMaxGames = gamesSinceLastInterstitial >= adSettings.minGamesBetweenInterstitials;
-		bool isOverMinTimeBetweenIntersitials = currentTimeMilliseconds - m_timeSinceLastGameInterstitial > adSettings.minTimeBetweenGameInterstitial;
+		bool isOverMinTimeBetweenIntersitials = currentTimeMilliseconds - m_lastGameInterstitialTime > adSettings.minTimeBetweenGameInterstitial;
 		Debugger.Log("isOverInterstitialGlobalCooldown " + isOverInterstitialGlobalCooldown + "isOverMaxGames " + isOverMaxGames + ", isOverStartDelay " + isOverStartDelay + ", isOverRewardInterstitialCooldown " + isOverRewardInterstitialCooldown);
 
     bool canShow = isOverStartDelay 
@@ -108,12 +107,12 @@ public class SkidzGameSettingsManager : GameSettingsManager
 		int interstialsWatchedSoFar = SaveDataManager.GetInt("ads_watched");
 		interstialsWatchedSoFar++;
 		SaveDataManager.SetInt("ads_watched", interstialsWatchedSoFar);
-		m_timeSinceLastInterstitial = Date.GetEpochTimeMills();
+		m_lastInterstitialTime = Date.GetEpochTimeMills();
 	}
 
 	public static void UpdateLastRewardAdTime()
 	{
-		m_timeSinceLastRewardAd = Date.GetEpochTimeMills();
+		m_lastRewardAdTime = Date.GetEpochTimeMills();
 	}
 
 	public void OnApplicationPause(bool paused)

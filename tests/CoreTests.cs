@@ -29,7 +29,7 @@ public class CoreTests
         DeviceSettings.RecievedCountryCode -= onCountry;
         Assert.Equal("GB", country);
         Hashtable answer = null;
-        typeof(AndroidNativeShare).GetField("dj", BindingFlags.NonPublic | BindingFlags.Static)
+        typeof(AndroidNativeShare).GetField("s_onShareResult", BindingFlags.NonPublic | BindingFlags.Static)
             .SetValue(null, (Action<Hashtable>)(args => answer = args));
         var output = new StringWriter();
         TextWriter stdout = Console.Out;

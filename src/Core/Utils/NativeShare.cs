@@ -4,7 +4,7 @@ namespace Core.Utils
 {
 	public class AndroidNativeShare {
 
-		static System.Action<Hashtable> dj;
+		static System.Action<Hashtable> s_onShareResult;
 		static AndroidJavaClass s_share;
 
 		static void CreateNativeClass()
@@ -30,7 +30,7 @@ namespace Core.Utils
 			string delegateName = NativeDelegate.CreateNativeDelegate((args) =>
 			{
 				Debug.Log("[NativeShare] " + args["method"] + ": " + args["result"]);
-				if (dj != null) dj(args);
+				if (s_onShareResult != null) s_onShareResult(args);
 			}).name;
 			return delegateName;
 		}
