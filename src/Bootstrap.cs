@@ -22,7 +22,7 @@ using UnityEngine.Purchasing;
 
 public class Bootstrap : MonoSingleton<Bootstrap>
 {
-  const string PERMISSIONS_ASKED = ("permissions_asked");
+  const string PERMISSIONS_ASKED = "permissions_asked";
 
   //Setup the fields in the editor
   [SerializeField]

@@ -31,7 +31,7 @@ public class BucketStats : BucketBase
 
     // Resets the per-version session count when loaded data exists and the server reports a new
     // app version.
-    if (m_data == null == false && Server.Instance.IsNewVersion)
+    if (m_data != null && Server.Instance.IsNewVersion)
     {
       SetValue(SESSIONS_PLAYED_THIS_VERSION, 0);
     }

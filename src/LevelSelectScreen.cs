@@ -119,11 +119,6 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
     {
         // Each block spans RowsPerBlock + 1 rows; the first row of each block is the title.
         int modRow = m_cellConfig.RowsPerBlock + 1;
-        int block = row/modRow;
-        // Block colour configurations repeat when there are more blocks than configurations.
-        int configID = block % m_cellConfig.Configurations.Length;
-        LevelBlockConfig.Config config;
-        config = m_cellConfig.Configurations[configID];
         if (row % modRow == 0)
         {
             return TITLE_HEIGHT;
@@ -144,9 +139,9 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         int modRow = m_cellConfig.RowsPerBlock + 1;
         int levelsPerRow = m_cellConfig.LevelsPerRow;
         int block = row/modRow;
+        // Block colour configurations repeat when there are more blocks than configurations.
         int configID = block % m_cellConfig.Configurations.Length;
-        LevelBlockConfig.Config config;        
-        config = m_cellConfig.Configurations[configID];
+        LevelBlockConfig.Config config = m_cellConfig.Configurations[configID];
         if (row % modRow == 0)
         {
             //Title
@@ -217,7 +212,6 @@ public class LevelSelectScreen : XPBarScreen, ITableViewDataSource
         int firstRowOfGroup = (m_cellConfig.RowsPerBlock + 1) * (groupId);
         float oldScroll = m_tableView.GetScrollYForRow(firstRowOfOldGroup, true);
         m_newScroll = m_tableView.GetScrollYForRow(firstRowOfGroup, true);
-        TableViewCell cell = m_tableView.GetCellAtRow(firstRowOfOldGroup);
         m_tableView.scrollY = oldScroll;
 
         m_championshipAnimationText.text = TextManager.Get("LevelSelect.Level" + (groupId - 1).ToString());

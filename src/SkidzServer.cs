@@ -74,7 +74,7 @@ public class SkidzServer : Server
   {
     m_currentEnviroment = (ServerEnviromentID)PlayerPrefs.GetInt("currentServerEnviroment");
     // A missing entry reads as 0 (UNKNOWN), so a first launch defaults to LIVE.
-    if ((int)m_currentEnviroment == 0)
+    if (m_currentEnviroment == ServerEnviromentID.UNKNOWN)
     {
       m_currentEnviroment = ServerEnviromentID.LIVE;
       PlayerPrefs.SetInt("currentServerEnviroment", (int)m_currentEnviroment);
@@ -113,8 +113,6 @@ public class SkidzServer : Server
   public override void RegisterServerObjects()
   {
     base.RegisterServerObjects();
-
-		ServerObjectDocument playerDetails = new ServerObjectDocument();
 
     // The string names are the server's document types; they must match what the server sends.
     ServerObjectFactory.RegisterType<SkidzServerObjects.SkidzGameSettings>("game");

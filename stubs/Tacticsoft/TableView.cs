@@ -58,12 +58,6 @@ namespace Tacticsoft
             return Top(above ? row : row + 1);
         }
 
-        public TableViewCell GetCellAtRow(int row)
-        {
-            TableViewCell cell;
-            return m_visible.TryGetValue(row, out cell) ? cell : null;
-        }
-
         private float Top(int row)
         {
             float y = 0f;
